@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+using Brasatra.SharedLib.Dtm.Gui.Helpers;
+
+namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
+{
+    /// <summary>
+    /// Interaction logic for DeviceSpecStatus.xaml
+    /// </summary>
+    public partial class DeviceSpecStatus : UserControl
+    {
+        public DeviceSpecStatus()
+        {
+            // Loads only the declared empty Grid; this page adds no content.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using Fdt.Dtm;
+using System.Runtime.Serialization;
+
+namespace Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage
+{
+    /// <summary>
+    /// Reply to NotifyCloseDtmRequest with no data beyond the base response.
+    /// </summary>
+    [DataContract]
+    public class NotifyCloseDtmResponse : DtmResponseMessage
+    {
+        public NotifyCloseDtmResponse()
+        {
+        }
+    }
+}

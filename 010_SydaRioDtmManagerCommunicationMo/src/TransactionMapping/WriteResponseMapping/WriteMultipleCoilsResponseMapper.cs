@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
+
+using Fdt.Communication;
+using Fdt.Communication.Modbus;
+
+using JetBrains.Annotations;
+
+namespace SydaRio.DtmManager.Communication.Modbus.TransactionMapping.WriteResponseMapping
+{
+    /// <summary>
+    /// This is the internal component design for structural mechanism within MappingModule component, components design for MappingModule will be replaceable, to full fill other mapping logic. &lt;br&gt;
+    /// This module is technical oriented. Modbus components and rtu-speicific definitions are separated and not directly related. You will find framework mechanisms referring to modbus message. &lt;br&gt;
+    /// <br/>
+    /// This module contains the classes about mapping transactions/parameters response.
+    /// Every type of write response has a corresponded sub class.
+    /// And every sub class is a composition node in design pattern of Chain-Of-Responsibility,
+    /// which will iterate all the nodes in the chain to find the correct mapper to deal with the response.
+    /// </summary>
+    internal class WriteMultipleCoilsResponseMapper : WriteCoilResponseMapper<ModbusWriteMultipleCoilsResponse>
+    {
+        public WriteMultipleCoilsResponseMapper([CanBeNull] IModbusTransactionResponseMapper nextMapper)
+            : base(nextMapper)
+        {
+        }
+
+        /// <summary>
+        /// Writes the GetAddressRange method.
+        /// </summary>
+        [SuppressMessage("Microsoft.Usage", "CA2233:OperationsShouldNotOverflow", MessageId = "1+((request.OutputAddress+request.MultipleCoilValues.Count)-1)", Justification = "It is intended.")]
+        [SuppressMessage("Microsoft.Usage", "CA2233:OperationsShouldNotOverflow", MessageId = "request.OutputAddress+1", Justification = "It is intended.")]
+        [SuppressMessage("Microsoft.Usage", "CA2233:OperationsShouldNotOverflow", MessageId = "1+request.OutputAddress", Justification = "It is intended.")]
+        [SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId = "1", Justification = "Not a must to localize this message.")]
+        [SuppressMessage("Microsoft.Usage", "CA2201:DoNotRaiseReservedExceptionTypes", Justification = "It's intended.")]
+        [SuppressMessage("Microsoft.Design", "CA1062:Validate arguments of public methods", MessageId = "0", Justification = "It's mapper and we do the validation before calling again")]
+        protected override ModbusAddressRange GetAddressRange(TransactionRequest request)
+        {
+            // The exception text names a read coil request, but the type actually required is
+            // ModbusWriteMultipleCoilsRequest.
+            ModbusWriteMultipleCoilsRequest writeMultipleCoilsRequest = request as ModbusWriteMultipleCoilsRequest;
+            if (writeMultipleCoilsRequest == null)
+            {
+                throw new ArgumentException(
+                    String.Format(CultureInfo.InvariantCulture, "Invalid request type, the request type should be ModbusReadCoilRequest."), "request");
+            }
+
+            ushort startAddress = writeMultipleCoilsRequest.OutputAddress;
+            // Computed in int so the sum cannot wrap before the end is known. For example, start
+            // 10 with 8 coil values gives 10 + 8 - 1 = 17, inclusive.
+            int tempEnd = (startAddress + writeMultipleCoilsRequest.MultipleCoilValues.Count - 1);
+            // The cast back to ushort truncates without a check. An empty value list gives start -
+            // 1, and when the start is 0 that becomes 65535.
+            ushort endAddress = (ushort)tempEnd;
+
+            return new ModbusAddressRange(startAddress, endAddress);
+        }
+    }
+}
