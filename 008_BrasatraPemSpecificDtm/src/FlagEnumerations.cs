@@ -20,6 +20,9 @@ namespace Brasatra.PemSpecific.Dtm
             ActualValueMonitoring = 128
         }
 
+        // Another version's PwmOutputModes; the parameter entries and VersionDifferences use the
+        // one in Flags/Flags.cs, so this copy stays out of the build.
+#if PWM_OUTPUT_MODES_OF_OTHER_VERSION
         [Flags]
         public enum PwmOutputModes : ushort
         {
@@ -31,6 +34,7 @@ namespace Brasatra.PemSpecific.Dtm
             PwmOutputWithR_without_RPTS = 5,
             FrequencyOutput_without_RPTS = 6
         }
+#endif
     }
 
     public static class VersionDifferences

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Fdt;
 using Fdt.Communication;
 using Fdt.Communication.Modbus;
 using SydaRio.DtmManager.DtmUiMessages.Modbus;

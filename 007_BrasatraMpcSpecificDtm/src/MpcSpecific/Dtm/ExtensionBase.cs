@@ -51,9 +51,10 @@ namespace MpcSpecific.Dtm
                     return;
                 }
 
-                if (targetParam.Value != (int)sourceValue)
+                // Enumeration values are signed bytes (the unit list holds codes such as -19).
+                if (targetParam.Value != (sbyte)sourceValue)
                 {
-                    targetParam.Value = sourceValue;
+                    targetParam.Value = (sbyte)sourceValue;
                 }
             }
 
@@ -129,7 +130,7 @@ namespace MpcSpecific.Dtm
                 sourceArray[1] =
                     (Byte)
                     ((referencingparameters[2] as EnumerationOnlineParameter).Value +
-                     ((referencingparameters[3] as EnumerationOnlineParameter).Value << 1) & 0b11111);
+                     ((referencingparameters[3] as EnumerationOnlineParameter).Value << 1) & 0b111111);
 
                 sourceArray[2] = (Byte)(referencingparameters[1] as EnumerationOnlineParameter).Value;
                 sourceArray[3] = (Byte)(referencingparameters[0] as EnumerationOnlineParameter).Value;
