@@ -270,7 +270,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
                 {
                     // Pending transactions are aborted so that closing does not wait on requests
                     // still outstanding.
-                    const AbortPendingTransactions abortPendingTransactions = AbortPendingTransactions.True;
+                    const AbortPendingTransactions abortPendingTransactions = AbortPendingTransactions.Abort;
                    
                     var operation = DeviceModel.CommunicationProvider.BeginCloseConnection(communicationReference, null,  abortPendingTransactions);
                     DeviceModel.CommunicationProvider.EndCloseConnection(operation);

@@ -43,7 +43,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             var modbusTcpAddress = new ModbusDeviceTcpAddress("0.0.0.0");
             // Each protocol gets one default address at index 0; the hardware scan reads
             // DeviceAddresses[0] for the protocol in use.
-            var modbusTcpProtocolAddressInfo = new AddressInfo(Constants.ModbusTcpProtocolId)
+            var modbusTcpProtocolAddressInfo = new AddressInfo(ModbusTCPInfo.ProtocolId)
             {
                 DeviceAddresses = new FdtList<DeviceAddress>(new DeviceAddress<ModbusDeviceTcpAddress>(0, modbusTcpAddress))
             };
@@ -54,7 +54,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             //Device address for Modbus-RTU.
 
             var modbusSerialAddress = new ModbusDeviceSerialAddress(0x01);
-            var modbusSerialProtocolAddressInfo = new AddressInfo(Constants.ModbusSerialProtocolId)
+            var modbusSerialProtocolAddressInfo = new AddressInfo(ModbusSerialInfo.ProtocolId)
             {
                 DeviceAddresses = new FdtList<DeviceAddress>(new DeviceAddress<ModbusDeviceSerialAddress>(0, modbusSerialAddress))
             };
@@ -81,9 +81,8 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             // The item id 0 marks TCP data and must agree with GetNetworkDataProtocolId, which
             // maps id 0 back to the TCP protocol.
             var modbusTcpNetworkDataItem = new NetworkData<ModbusNetworkData>(0,modbusTcpDeviceDescriptionReference);
-            // The TCP and serial ids here come from ModbusTCPInfo and ModbusSerialInfo, while
-            // address info uses the ids in Constants; both sets need to refer to the same
-            // protocols for lookups to match.
+            // Address info uses the same ModbusTCPInfo and ModbusSerialInfo ids, so lookups by
+            // the active protocol match.
             var modbusTcpNetworkDataInfo = new NetworkDataInfo(ModbusTCPInfo.ProtocolId, false) { NetworkDataItems = new FdtList<NetworkDataItem>(modbusTcpNetworkDataItem) };
 
             networkInfoDictionary.Add(modbusTcpNetworkDataInfo.ProtocolId, modbusTcpNetworkDataInfo);

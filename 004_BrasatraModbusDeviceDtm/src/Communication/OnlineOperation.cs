@@ -238,11 +238,15 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
                     case "PEM-1000":
                     case "PEM-0500":
                         //Get Pem Mappings
-                        mappings = new PemMapping().GetMappings();
+                        var pemMapping = new PemMapping();
+                        pemMapping.SetupBusMapping();
+                        mappings = pemMapping.GetMappings();
                         VerifyAndRetreiveDeviceRevision(offlineParameters);
                         break;
                     case "Mpc3Modbus":
-                        mappings = new MpcMapping(networkData).GetMappings();
+                        var mpcMapping = new MpcMapping(networkData);
+                        mpcMapping.SetupBusMapping();
+                        mappings = mpcMapping.GetMappings();
                         break;
                 }
 
