@@ -78,7 +78,7 @@ namespace Brasatra.PemSpecific.Dtm
                 return deviceRevision.Revision.IsHigherOrEqual("v2.09.0842");
             }
             else if (parameterId.Equals(ParameterIds.AggressiveMeasuringInProgressId) ||
-                     parameterId.Equals(ParameterIds.AggressiveMeasuringInProgressId))
+                     parameterId.Equals(ParameterIds.AggressiveMeasuringStateId))
             {
                 return deviceRevision.Revision.IsHigherOrEqual("v3.00.0905");
             }

@@ -12,6 +12,7 @@ using SydaRio.DtmManager.Communication;
 using SydaRio.DtmManager.Communication.Modbus.Utils;
 using SydaRio.DtmManager.FdtIntegration;
 using SydaRio.DtmManager.Parameter.ParameterAccess;
+using SydaRio.DtmManager.Parameter.Types;
 using System.Windows;
 using Brasatra.ModbusDevice.Dtm.Shared;
 

@@ -135,7 +135,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
                 LookForValidationError();
 
                 ApplyChangesRequest applyChg = (ApplyChangesRequest)request;
-                HandleCatchApplyChangesRequest(applyChg, progressCallback);
+                return HandleCatchApplyChangesRequest(applyChg, progressCallback);
             }
             else if (request is NotifyCloseDtmRequest)
             {

@@ -28,9 +28,7 @@ namespace SydaRio.DtmManager.Communication.Modbus.TransactionCreation
         protected override Boolean IsExceedMaximumMemoryUnits(ModbusParameterMappingBase mapping)
         {
             Int32 totalRegisters = CalculateTotalRegisters(mapping);
-            // This compares against ReadRegistersMaximumQuantity directly, not through
-            // ExceedMaximumRegistersQuantity.
-            return totalRegisters > BusMappingConfig.ReadRegistersMaximumQuantity;
+            return ExceedMaximumRegistersQuantity(totalRegisters);
         }
 
         private Int32 CalculateTotalRegisters(ModbusParameterMappingBase mapping)

@@ -1,4 +1,4 @@
-// Stand-in for the DTM framework's FDT integration bases (SydaRio.DtmManager.FdtIntegration) that the bus-mapping code calls: device model services and hardware scan.
+// Stand-in for the DTM framework's FDT integration bases (SydaRio.DtmManager.FdtIntegration): the audit trail kinds and the hardware scan.
 using System;
 
 using Fdt;
@@ -12,27 +12,15 @@ using SydaRio.DtmManager.Communication;
 namespace SydaRio.DtmManager.FdtIntegration
 {
     /// <summary>
-    /// Base of the device model of a DTM; holds the services the DTM's parts share.
+    /// The kinds of audit trail a DTM supports.
     /// </summary>
-    public abstract class DeviceModelBase
+    public enum SupportedAuditTrail
     {
-        /// <summary>Gets the host services of this DTM instance.</summary>
-        public IDtmComponent DtmComponent { get; private set; }
+        /// <summary>No audit trail.</summary>
+        None,
 
-        /// <summary>Gets the network data (bus addresses).</summary>
-        public INetworkData NetworkData { get; private set; }
-
-        /// <summary>Gets the communication provider.</summary>
-        public CommunicationProviderBase CommunicationProvider { get; private set; }
-
-        /// <summary>
-        /// Sets the communication provider.
-        /// </summary>
-        /// <param name="provider">The provider.</param>
-        protected void SetCommunicationProvider(CommunicationProviderBase provider)
-        {
-            CommunicationProvider = provider;
-        }
+        /// <summary>The audit trail is kept as reports of the changed parameters.</summary>
+        ReportBased
     }
 
     /// <summary>

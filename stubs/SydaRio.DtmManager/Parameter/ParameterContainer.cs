@@ -21,7 +21,8 @@ namespace SydaRio.DtmManager.Parameter
 
     /// <summary>
     /// The parameters of a model or of one of its working copies, with the model's rules. Setting a property of a
-    /// parameter runs every rule whose source is that property, within the same container.
+    /// parameter runs every rule whose source is that property, within the same container; while they run, rules
+    /// that would write back into that source property do not fire.
     /// </summary>
     internal sealed class ParameterContainer : IParameterAccess, IParameterBrowser
     {
@@ -29,6 +30,8 @@ namespace SydaRio.DtmManager.Parameter
         private readonly Dictionary<string, ParameterBase> _byId = new Dictionary<string, ParameterBase>();
         private readonly List<ReferenceRule> _rules;
         private readonly HashSet<ReferenceRule> _running = new HashSet<ReferenceRule>();
+        // Source properties whose rules are running; a rule that would write back into one of them does not fire.
+        private readonly List<KeyValuePair<string, ushort>> _propagating = new List<KeyValuePair<string, ushort>>();
 
         public ParameterContainer(List<ReferenceRule> rules, object syncRoot)
         {
@@ -81,14 +84,24 @@ namespace SydaRio.DtmManager.Parameter
         public void OnPropertyChanged(ParameterBase parameter, ushort propertyId, object oldValue, object newValue)
         {
             var info = new PropertyChangedInfo(parameter, propertyId, oldValue, newValue);
-            ReferenceRule[] rules;
             lock (SyncRoot)
             {
-                rules = _rules.Where(r => r.SourceId == parameter.Id && r.SourcePropertyId == propertyId).ToArray();
-            }
-            foreach (ReferenceRule rule in rules)
-            {
-                Run(rule, info);
+                ReferenceRule[] rules = _rules.Where(r => r.SourceId == parameter.Id && r.SourcePropertyId == propertyId).ToArray();
+                var source = new KeyValuePair<string, ushort>(parameter.Id, propertyId);
+                _propagating.Add(source);
+                try
+                {
+                    // All rules of the source run, each reading the source's new value; the write-back rules that
+                    // their target updates would trigger into this source are skipped (see Run).
+                    foreach (ReferenceRule rule in rules)
+                    {
+                        Run(rule, info);
+                    }
+                }
+                finally
+                {
+                    _propagating.Remove(source);
+                }
             }
             PropertyChanged?.Invoke(info);
         }
@@ -105,7 +118,19 @@ namespace SydaRio.DtmManager.Parameter
             {
                 var source = GetParameter(rule.SourceId);
                 object value = source != null && source.HasProperty(rule.SourcePropertyId) ? source.GetProperty<object>(rule.SourcePropertyId) : null;
-                Run(rule, new PropertyChangedInfo(source, rule.SourcePropertyId, value, value));
+                var key = new KeyValuePair<string, ushort>(rule.SourceId, rule.SourcePropertyId);
+                lock (SyncRoot)
+                {
+                    _propagating.Add(key);
+                    try
+                    {
+                        Run(rule, new PropertyChangedInfo(source, rule.SourcePropertyId, value, value));
+                    }
+                    finally
+                    {
+                        _propagating.Remove(key);
+                    }
+                }
             }
         }
 
@@ -118,8 +143,9 @@ namespace SydaRio.DtmManager.Parameter
             }
             lock (SyncRoot)
             {
-                // A rule does not re-enter itself through the changes it makes.
-                if (!_running.Add(rule))
+                // A rule does not re-enter itself through the changes it makes, and does not write back into a
+                // source whose rules are still running (that source already holds the value being propagated).
+                if (_propagating.Contains(new KeyValuePair<string, ushort>(rule.TargetId, rule.TargetPropertyId)) || !_running.Add(rule))
                 {
                     return;
                 }
@@ -138,6 +164,12 @@ namespace SydaRio.DtmManager.Parameter
                         }
                     }
                     rule.Callback(info, referencing, target, rule.TargetPropertyId, rule.State);
+                }
+                catch (Exception e)
+                {
+                    // A failing rule (e.g. a source value without an enumeration entry) leaves its target as it is;
+                    // the value that was set stays set and the other rules still run.
+                    System.Diagnostics.Trace.TraceWarning("Reference rule {0} -> {1} failed: {2}", rule.SourceId, rule.TargetId, e.Message);
                 }
                 finally
                 {
