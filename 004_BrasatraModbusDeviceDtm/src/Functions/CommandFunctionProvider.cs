@@ -32,8 +32,9 @@ namespace Brasatra.ModbusDevice.Dtm.Functions
         /// <param name="progress">The progress.</param>
         protected override void ExecuteCommand(ManualDtmOperation<FunctionResult> operation, DtmOperationCancellationToken token, int functionId, FdtList<FunctionArgument> parameters, ProgressCallback progress)
         {
-            // The DTM offers no command functions, so the operation completes with an error.
-            operation.SetException(new System.NotSupportedException("Command function " + functionId + " is not supported."));
+
+            
+           
         }
 
         #endregion

@@ -173,11 +173,35 @@ namespace Fdt.Dtm.Functions
 namespace Fdt.Dtm.DataAccess
 {
     /// <summary>
+    /// One data item of a DTM's data info.
+    /// </summary>
+    [DataContract]
+    public class DataItem
+    {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string Label { get; set; }
+
+        [DataMember]
+        public string DataType { get; set; }
+
+        [DataMember]
+        public string Unit { get; set; }
+
+        [DataMember]
+        public bool IsReadOnly { get; set; }
+    }
+
+    /// <summary>
     /// Describes the data items a DTM exposes.
     /// </summary>
     [DataContract]
     public class DataInfo
     {
+        [DataMember]
+        public FdtList<DataItem> DataItems { get; set; } = new FdtList<DataItem>();
     }
 
     /// <summary>
@@ -186,6 +210,8 @@ namespace Fdt.Dtm.DataAccess
     [DataContract]
     public class ReadRequest
     {
+        [DataMember]
+        public string Id { get; set; }
     }
 
     /// <summary>
@@ -194,6 +220,11 @@ namespace Fdt.Dtm.DataAccess
     [DataContract]
     public class WriteRequest
     {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string Value { get; set; }
     }
 
     /// <summary>
@@ -202,5 +233,13 @@ namespace Fdt.Dtm.DataAccess
     [DataContract]
     public class ResponseInfo
     {
+        [DataMember]
+        public string Id { get; set; }
+
+        [DataMember]
+        public string Value { get; set; }
+
+        [DataMember]
+        public string ErrorMessage { get; set; }
     }
 }
