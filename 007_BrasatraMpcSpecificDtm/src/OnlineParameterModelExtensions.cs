@@ -44,8 +44,9 @@ namespace Brasatra.MpcSpecific.Dtm
             model.AddFloatParameter(ParameterIds.AuxilaryCoefficients4Id, T(ParameterIds.AuxilaryCoefficients4Id), 0, C(""));
             model.AddFloatParameter(ParameterIds.AuxilaryCoefficients5Id, T(ParameterIds.AuxilaryCoefficients5Id), 0, C(""));
             model.AddFloatParameter(ParameterIds.AuxilaryCoefficients6Id, T(ParameterIds.AuxilaryCoefficients6Id), 0, C(""));
-            // The mapping also reads 0x83 into the offline twin, so it is registered on every
-            // device; only LCD devices register it offline, so only they download it.
+            // The offline twin of coefficient 6 (0x83): a write of 0x83 may pre-read it, so it is
+            // registered on every device; only LCD devices register it offline, so only they
+            // upload and download it. The display settings are unpacked in the offline model.
             model.AddFloatParameter(ParameterIds.AuxilaryCoefficients6OfflineId, T(ParameterIds.AuxilaryCoefficients6Id), 0, C(""));
 
             // Coefficient 0: byte 0 is the pressure unit, byte 1 the transfer function.
@@ -55,11 +56,9 @@ namespace Brasatra.MpcSpecific.Dtm
             model.AddEnumParameter(ParameterIds.TransferFunctionCodeId, T(ParameterIds.TransferFunctionCodeId), ParametersEnumeration.TransferFunctions, ParametersEnumeration.TransferFunctions[0], C(""), false, true, false, true, false);
             model.AddReferenceRule(ParameterIds.AuxilaryCoefficients0Id, BaseValueType.Float, ParameterIds.TransferFunctionCodeId, BaseValueType.String, UpdateValueFromSource, arg: 1);
 
-            // The offline twin of coefficient 0 carries the unit through upload and download.
+            // The offline twin of coefficient 0 carries the unit through upload and download; the
+            // unit itself is unpacked in the offline model only.
             model.AddFloatParameter(ParameterIds.AuxilaryCoefficients0OfflineId, T(ParameterIds.AuxilaryCoefficients0Id), 0, C(""));
-            model.AddEnumParameter(ParameterIds.PrimaryVariableUnitOfflineId, T(ParameterIds.PrimaryVariableUnitId), UnitsEnumeration.Entries, UnitsEnumeration.Entries[0], C(""));
-            model.AddReferenceRule(ParameterIds.AuxilaryCoefficients0OfflineId, BaseValueType.Float, ParameterIds.PrimaryVariableUnitOfflineId, BaseValueType.String, UpdateValueFromSource, arg: 0);
-            model.AddReferenceRule(ParameterIds.PrimaryVariableUnitOfflineId, BaseValueType.String, ParameterIds.AuxilaryCoefficients0OfflineId, BaseValueType.Float, UpdateSourceFromParticleParam, arg: 0);
 
             // Every pressure value shows the selected unit.
             foreach (var pressureId in new[] { ParameterIds.PvId, ParameterIds.Sensor2PressureId, ParameterIds.UserPressureShiftId, ParameterIds.UpperSensorLimitId,
@@ -94,15 +93,13 @@ namespace Brasatra.MpcSpecific.Dtm
 
         /// <summary>
         /// Registers the display settings packed into auxiliary coefficient 6 (devices whose name
-        /// starts with "AP"), for the online page and for the offline twins.
+        /// starts with "AP") for the online page.
         /// </summary>
         /// <param name="model">The model.</param>
         public static void SetupLcdMpcParameters(this OnlineParameterModel model)
         {
             AddLcdParameters(model, ParameterIds.AuxilaryCoefficients6Id, ParameterIds.LocalOperationId, ParameterIds.ConfigurationId,
                 ParameterIds.Lcd1VariableId, ParameterIds.Lcd2VariableId, ParameterIds.DecimalPointId);
-            AddLcdParameters(model, ParameterIds.AuxilaryCoefficients6OfflineId, ParameterIds.LocalOperationOfflineId, ParameterIds.ConfigurationOfflineId,
-                ParameterIds.Lcd1VariableOfflineId, ParameterIds.Lcd2VariableOfflineId, ParameterIds.DecimalPointOfflineId);
         }
 
         /// <summary>

@@ -2,8 +2,9 @@ namespace Brasatra.MpcSpecific.Dtm
 {
     /// <summary>
     /// Parameter ids of the Modbus pressure transmitter. Each text is the name without the "Id"
-    /// suffix; the *OfflineId entries are separate parameters that the offline pages show and
-    /// that map onto the same device coefficient as their online twin.
+    /// suffix. The *OfflineId entries are the parameters the offline pages show: the two
+    /// coefficient twins exist online and offline and map onto the same device coefficient as
+    /// their online twin; the values packed into them exist only offline.
     /// </summary>
     public static class ParameterIds
     {
