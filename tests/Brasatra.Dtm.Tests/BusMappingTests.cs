@@ -110,7 +110,7 @@ namespace Brasatra.Dtm.Tests
             }
         }
 
-        private static string DeviceFile(string name)
+        internal static string DeviceFile(string name)
         {
             var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             while (!File.Exists(Path.Combine(dir.FullName, "Brasatra.Dtm.sln")))
