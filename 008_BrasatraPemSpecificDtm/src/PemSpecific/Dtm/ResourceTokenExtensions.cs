@@ -12,7 +12,7 @@ namespace PemSpecific.Dtm
         /// </summary>
         public static ResourceToken C(this string constant)
         {
-            return new ResourceToken(constant);
+            return ExtensionBase.C(constant);
         }
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace PemSpecific.Dtm
         /// </summary>
         public static ResourceToken T(this string constant)
         {
-            return new ResourceToken("", constant);
+            return ExtensionBase.T(constant);
         }
     }
 }
