@@ -295,7 +295,19 @@ namespace SydaRio.DtmManager.FdtIntegration
         /// <param name="executionType">How to run it.</param>
         internal static void Start(IDtmComponent dtmComponent, string group, ManualDtmOperation operation, DtmOperationExecutionType executionType)
         {
-            IDtmOperationController controller = dtmComponent != null ? dtmComponent.DtmOperation : null;
+            Start(dtmComponent != null ? dtmComponent.DtmOperation : null, group, operation, executionType);
+        }
+
+        /// <summary>
+        /// Starts an operation: through the given controller, or on the calling thread when there
+        /// is none.
+        /// </summary>
+        /// <param name="controller">The host's operation controller, may be null.</param>
+        /// <param name="group">The operation group.</param>
+        /// <param name="operation">The operation.</param>
+        /// <param name="executionType">How to run it.</param>
+        internal static void Start(IDtmOperationController controller, string group, ManualDtmOperation operation, DtmOperationExecutionType executionType)
+        {
             if (controller != null)
             {
                 controller.Start(group, operation, executionType);

@@ -27,7 +27,7 @@ namespace SydaRio.DtmManager.FdtIntegration
         public IAsyncResult BeginGetPortInfo(AsyncCallback callback, object asyncState)
         {
             var operation = new ManualDtmOperation<PortInfo>("GetPortInfo", op => GetPortInfo(op), callback, asyncState);
-            Run(_controller, _executionType, "GetPortInfo", operation);
+            FrameworkOperations.Start(_controller, "GetPortInfo", operation, _executionType);
             return operation;
         }
 
@@ -41,18 +41,6 @@ namespace SydaRio.DtmManager.FdtIntegration
         public virtual void GetPortInfo(ManualDtmOperation<PortInfo> operation)
         {
             operation.SetResult(new PortInfo(new FdtList<Port>()));
-        }
-
-        internal static void Run(IDtmOperationController controller, DtmOperationExecutionType executionType, string group, ManualDtmOperation operation)
-        {
-            if (controller != null)
-            {
-                controller.Start(group, operation, executionType);
-            }
-            else
-            {
-                operation.Execute();
-            }
         }
     }
 
@@ -78,7 +66,7 @@ namespace SydaRio.DtmManager.FdtIntegration
         {
             var operation = new ManualDtmOperation<FunctionResult>("ExecuteCommand",
                 op => ExecuteCommand(op, op.CancellationToken, functionId, parameters, progress), callback, asyncState);
-            PortsBase.Run(DeviceModel?.DtmComponent?.DtmOperation, _executionType, "ExecuteCommand", operation);
+            FrameworkOperations.Start(DeviceModel?.DtmComponent, "ExecuteCommand", operation, _executionType);
             return operation;
         }
 

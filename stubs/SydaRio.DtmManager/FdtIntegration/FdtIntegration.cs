@@ -54,15 +54,7 @@ namespace SydaRio.DtmManager.FdtIntegration
         {
             var operation = new ManualDtmOperation<DeviceScanInfo>("HardwareScan",
                 op => HardwareScan(op, op.CancellationToken, protocolId, progressCallback), callback, asyncState);
-            if (_controller != null)
-            {
-                _controller.Start("HardwareScan", operation, _executionType);
-            }
-            else
-            {
-                operation.Execute();
-            }
-
+            FrameworkOperations.Start(_controller, "HardwareScan", operation, _executionType);
             return operation;
         }
 

@@ -124,20 +124,6 @@ namespace SydaRio.DtmManager.ParameterExposure
             }
             workingCopy.ApplyChanges();
         }
-
-        /// <summary>Runs <paramref name="body"/> as a DTM operation of the device model's controller (inline without one).</summary>
-        public static void Start(DeviceModelBase deviceModel, DtmOperationExecutionType executionType, string group, ManualDtmOperation operation)
-        {
-            IDtmOperationController controller = deviceModel?.DtmComponent?.DtmOperation;
-            if (controller != null)
-            {
-                controller.Start(group, operation, executionType);
-            }
-            else
-            {
-                operation.Execute();
-            }
-        }
     }
 
     /// <summary>
@@ -168,7 +154,7 @@ namespace SydaRio.DtmManager.ParameterExposure
         public IAsyncResult BeginGetDataInfo(AsyncCallback callback, ProgressCallback progress, object asyncState)
         {
             var operation = new ManualDtmOperation<DataInfo>("GetDataInfo", op => Guard(op, () => GetDataInfo(op, op.CancellationToken, progress)), callback, asyncState);
-            DeviceAccess.Start(DeviceModel, ExecutionType, "DataAccess", operation);
+            FrameworkOperations.Start(DeviceModel?.DtmComponent, "DataAccess", operation, ExecutionType);
             return operation;
         }
 
@@ -182,7 +168,7 @@ namespace SydaRio.DtmManager.ParameterExposure
         public IAsyncResult BeginRead(FdtList<ReadRequest> readRequests, AsyncCallback callback, ProgressCallback<FdtList<ResponseInfo>> progress, object asyncState)
         {
             var operation = new ManualDtmOperation<FdtList<ResponseInfo>>("Read", op => Guard(op, () => Read(op, op.CancellationToken, readRequests, progress)), callback, asyncState);
-            DeviceAccess.Start(DeviceModel, ExecutionType, "DataAccess", operation);
+            FrameworkOperations.Start(DeviceModel?.DtmComponent, "DataAccess", operation, ExecutionType);
             return operation;
         }
 
@@ -196,7 +182,7 @@ namespace SydaRio.DtmManager.ParameterExposure
         public IAsyncResult BeginWrite(FdtList<WriteRequest> writeRequests, AsyncCallback callback, ProgressCallback<FdtList<ResponseInfo>> progress, object asyncState)
         {
             var operation = new ManualDtmOperation<FdtList<ResponseInfo>>("Write", op => Guard(op, () => Write(op, op.CancellationToken, writeRequests, progress)), callback, asyncState);
-            DeviceAccess.Start(DeviceModel, ExecutionType, "DataAccess", operation);
+            FrameworkOperations.Start(DeviceModel?.DtmComponent, "DataAccess", operation, ExecutionType);
             return operation;
         }
 

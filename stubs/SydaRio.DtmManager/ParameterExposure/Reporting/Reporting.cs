@@ -219,15 +219,7 @@ namespace SydaRio.DtmManager.ParameterExposure.Reporting
                     op.SetException(e);
                 }
             }, callback, asyncState);
-            IDtmOperationController controller = DeviceModel?.DtmComponent?.DtmOperation;
-            if (controller != null)
-            {
-                controller.Start("Reporting", operation, ExecutionType);
-            }
-            else
-            {
-                operation.Execute();
-            }
+            FrameworkOperations.Start(DeviceModel?.DtmComponent, "Reporting", operation, ExecutionType);
             return operation;
         }
 
