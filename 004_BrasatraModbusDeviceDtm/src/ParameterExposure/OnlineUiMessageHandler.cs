@@ -91,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             }
             else if (request is GetHistoricalChartDataRequest)
             {
-                return HandleGetChartDataRequest(_historicalChartData, request);
+                return HandleGetChartDataRequest(_historicalChartData.ToList(), request);
             }
             else if (request is ExportChartDataRequest)
             {
@@ -100,6 +100,10 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             else if (request is InitDiagnosticDeviceRequest)
             {
                 return HandleInitDiagnosticDeviceRequest((InitDiagnosticDeviceRequest)request);
+            }
+            else if (request is InitDeviceModelResourceRequest)
+            {
+                return new InitDeviceModelResourceResponse() { ParameterResourceProvider = _deviceModel.ResourceProvider };
             }
             else if (request is InitDeviceRevisionRequest)
             {

@@ -54,6 +54,9 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             messageTypes.Add(typeof(GetUserLogsRequest));
             messageTypes.Add(typeof(GetUserLogsResponse));
 
+            messageTypes.Add(typeof(InitDeviceModelResourceRequest));
+            messageTypes.Add(typeof(InitDeviceModelResourceResponse));
+
             messageTypes.Add(typeof(InitDeviceRevisionRequest));
             messageTypes.Add(typeof(InitDeviceRevisionResponse));
 

@@ -1,11 +1,15 @@
-// Stand-in for the FDT frame application's calls to a DTM, one console command per frame call (connect, check, upload, download, status, scan, network, report, ports, params, set, functions, disconnect).
+// Stand-in for the FDT frame application's calls to a DTM, one console command per frame call (connect, check, upload, download, status, scan, network, report, ports, params, set, functions, ui, disconnect).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Xml;
 
 using Fdt.Communication;
+using Fdt.Dtm;
 using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.Functions;
 using Fdt.Dtm.Network;
@@ -132,8 +136,16 @@ namespace FdtFrame
 
                         Set(words[1], string.Join(" ", words.Skip(2)));
                         break;
+                    case "ui":
+                        if (words.Length < 3)
+                        {
+                            throw new ArgumentException("usage: ui FUNCTIONID FILE");
+                        }
+
+                        UiMessage(int.Parse(words[1], CultureInfo.InvariantCulture), string.Join(" ", words.Skip(2)));
+                        break;
                     default:
-                        Print("error: unknown command '" + words[0] + "' (functions, connect, check, upload, download, status, scan, network, report FOLDER, ports, params online|offline, set ID VALUE, disconnect, quit)");
+                        Print("error: unknown command '" + words[0] + "' (functions, connect, check, upload, download, status, scan, network, report FOLDER, ports, params online|offline, set ID VALUE, ui FUNCTIONID FILE, disconnect, quit)");
                         break;
                 }
             }
@@ -301,6 +313,56 @@ namespace FdtFrame
             }
 
             Print("ports: " + portInfo.Ports.Count);
+        }
+
+        /// <summary>
+        /// Sends the request held in <paramref name="file"/> (DataContract XML; its type is named by the root element or by
+        /// i:type and resolved against the connector's known types) to UI function <paramref name="functionId"/>, as a user
+        /// interface would, and prints the response.
+        /// </summary>
+        private void UiMessage(int functionId, string file)
+        {
+            var connector = Required(Model.UserInterfaceAdapter, "user interface connector");
+            IList<Type> knownTypes = connector.KnownMessageTypes;
+            DtmRequestMessage request;
+            using (XmlReader reader = XmlReader.Create(file))
+            {
+                reader.MoveToContent();
+                var serializer = new DataContractSerializer(typeof(DtmRequestMessage), knownTypes);
+                if (!serializer.IsStartObject(reader))
+                {
+                    serializer = knownTypes.Where(t => typeof(DtmRequestMessage).IsAssignableFrom(t))
+                        .Select(t => new DataContractSerializer(t, knownTypes))
+                        .FirstOrDefault(s => s.IsStartObject(reader))
+                        ?? throw new ArgumentException("no known request type has the root element " + reader.LocalName + " (" + reader.NamespaceURI + ")");
+                }
+
+                request = (DtmRequestMessage)serializer.ReadObject(reader);
+            }
+
+            DtmResponseMessage response = connector.SendMessage(functionId, request);
+            Print("response: " + (response == null ? "(none)" : response.GetType().FullName));
+            if (response == null)
+            {
+                return;
+            }
+
+            if (response.GetType().IsDefined(typeof(DataContractAttribute), false))
+            {
+                var settings = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true };
+                using (XmlWriter writer = XmlWriter.Create(_output, settings))
+                {
+                    new DataContractSerializer(response.GetType(), knownTypes).WriteObject(writer, response);
+                }
+
+                Print(string.Empty);
+                return;
+            }
+
+            foreach (PropertyInfo property in response.GetType().GetProperties())
+            {
+                Print(property.Name + "\t" + property.GetValue(response));
+            }
         }
 
         private void Params(string which)

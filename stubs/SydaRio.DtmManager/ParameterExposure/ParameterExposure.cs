@@ -643,7 +643,8 @@ namespace SydaRio.DtmManager.ParameterExposure
 
     /// <summary>
     /// Routes UI messages to the message handler of their UI function (one handler per function, created on first use).
-    /// Each request and response crosses a DataContractSerializer with the known message types, as on the frame's channel.
+    /// Requests and responses are handed on by reference, in process; a request whose type is not among the known message
+    /// types is refused, as on the frame's channel.
     /// </summary>
     public abstract class UserInterfaceConnectorBase
     {
@@ -672,11 +673,15 @@ namespace SydaRio.DtmManager.ParameterExposure
 
         /// <summary>
         /// Frame entry: delivers a request of UI function <paramref name="functionId"/> to its message handler and returns the
-        /// answer; both cross the message channel's serializer.
+        /// answer. A request of a type the connector does not know gets an <see cref="ErrorResponse"/>.
         /// </summary>
         public DtmResponseMessage SendMessage(int functionId, DtmRequestMessage request, ProgressCallback<FdtList<DtmResponseMessage>> progressCallback = null)
         {
-            DtmRequestMessage received = Transfer(request);
+            if (request == null || !KnownMessageTypes.Contains(request.GetType()))
+            {
+                return new ErrorResponse(string.Format(CultureInfo.InvariantCulture, "The message type {0} is not known to the connector.",
+                    request == null ? "(null)" : request.GetType().FullName));
+            }
             UiMessageHandlerBase handler;
             lock (_sync)
             {
@@ -687,8 +692,19 @@ namespace SydaRio.DtmManager.ParameterExposure
                     _handlers.Add(functionId, handler);
                 }
             }
-            DtmResponseMessage response = handler.HandleRequest(received, progressCallback);
-            return response == null ? null : Transfer(response);
+            return handler.HandleRequest(request, progressCallback);
+        }
+
+        /// <summary>Gets the message types the channel knows (<see cref="GetKnownMessageTypes"/>, asked once).</summary>
+        internal IList<Type> KnownMessageTypes
+        {
+            get
+            {
+                lock (_sync)
+                {
+                    return _knownTypes ?? (_knownTypes = GetKnownMessageTypes());
+                }
+            }
         }
 
         /// <summary>Returns the message types the channel must know; derived connectors add their own.</summary>
@@ -714,24 +730,5 @@ namespace SydaRio.DtmManager.ParameterExposure
 
         /// <summary>Creates the message handler of a UI function.</summary>
         protected abstract UiMessageHandlerBase CreateMessageHandler(int functionId);
-
-        private T Transfer<T>(T message) where T : class
-        {
-            List<Type> knownTypes;
-            lock (_sync)
-            {
-                knownTypes = _knownTypes ?? (_knownTypes = GetKnownMessageTypes());
-            }
-            var serializer = new DataContractSerializer(typeof(T), knownTypes);
-            using (var stream = new MemoryStream())
-            {
-                serializer.WriteObject(stream, message);
-                stream.Position = 0;
-                using (XmlDictionaryReader reader = XmlDictionaryReader.CreateTextReader(stream, XmlDictionaryReaderQuotas.Max))
-                {
-                    return (T)serializer.ReadObject(reader);
-                }
-            }
-        }
     }
 }
