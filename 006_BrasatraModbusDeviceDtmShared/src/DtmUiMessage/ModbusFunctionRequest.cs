@@ -15,10 +15,9 @@ namespace Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage
         [DataMember]
         public ModbusActions ModbusAction
         {
-            // This property has only a getter, so it is set only through the constructor.
-            // DataContractSerializer needs a setter for a DataMember property, so serializing this
-            // type can fail.
+            // Set through the constructor; the private setter lets DataContractSerializer read it.
             get;
+            private set;
         }
 
         [DataMember]

@@ -496,10 +496,11 @@ namespace SydaRio.DtmManager.ParameterExposure
 
         private DtmResponseMessage GetControlData(GetControlDataRequest request)
         {
-            IWorkingCopy workingCopy = GetWorkingCopy(request.PageId);
+            // A page that did not register itself gets its working copy on its first control data request.
+            IWorkingCopy workingCopy = request.PageId == null ? null : GetWorkingCopy(request.PageId) ?? RegisterPage(request.PageId);
             if (workingCopy == null)
             {
-                return new ErrorResponse(string.Format(CultureInfo.InvariantCulture, "A page with id {0} has not been registered.", request.PageId));
+                return new ErrorResponse("A control data request needs a page id.");
             }
             List<string> ids = request.ParameterIds != null && request.ParameterIds.Count > 0
                 ? request.ParameterIds
@@ -522,10 +523,10 @@ namespace SydaRio.DtmManager.ParameterExposure
 
         private DtmResponseMessage SetControlData(SetControlDataRequest request)
         {
-            IWorkingCopy workingCopy = GetWorkingCopy(request.PageId);
+            IWorkingCopy workingCopy = request.PageId == null ? null : GetWorkingCopy(request.PageId) ?? RegisterPage(request.PageId);
             if (workingCopy == null)
             {
-                return new ErrorResponse(string.Format(CultureInfo.InvariantCulture, "A page with id {0} has not been registered.", request.PageId));
+                return new ErrorResponse("A control data request needs a page id.");
             }
             var response = new GetControlDataResponse { PageId = request.PageId };
             foreach (ParameterUiInfo info in request.ParameterUiInfos ?? new List<ParameterUiInfo>())
