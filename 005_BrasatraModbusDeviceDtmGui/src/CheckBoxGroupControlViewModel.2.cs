@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using FDT.Datatypes.Modbus;
 using SydaRio.DtmManager.DtmUiMessages;
-using SydaRio.DtmManager.Gui.View;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.Globalization;
 
@@ -15,8 +14,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
     /// One checkbox per named bit of the flags enum; each item's Id is its bit position as a
     /// decimal string.
     /// </summary>
-    public class CheckBoxGroupControlViewModel : TypedParameterControlViewModel<CheckBoxControlViewModel>
+    public partial class CheckBoxGroupControlViewModel : TypedParameterControlViewModel<CheckBoxControlViewModel>
     {
+#if false // The fields, constructors and properties are built from CheckBoxGroupControlViewModel.cs (the same code).
         private Collection<CheckBoxControlViewModel> _items;
         private Type _flags;
         private SerializedValue _serializedValue;
@@ -61,6 +61,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
         }
         public string GroupName { get; set; }
         #endregion
+#endif
 
         public override SydaRio.DtmManager.DtmUiMessages.ParameterUiInfo GetParameterValue()
         {
@@ -78,7 +79,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
             return parameter;
         }
 
+#if false // Built from CheckBoxGroupControlViewModel.cs.
         private bool _handleItemEvents = true;
+#endif
        public override void Update(ParameterUiInfo parameterUiInfo)
         {
             if (parameterUiInfo == null)
@@ -171,11 +174,13 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
         }
 
         #endregion
+#if false // Built from CheckBoxGroupControlViewModel.cs (the same code).
         #region Property names
         public static class PropertyNames
         {
             public const string Items = "Items";
         }
         #endregion
+#endif
     }
 }

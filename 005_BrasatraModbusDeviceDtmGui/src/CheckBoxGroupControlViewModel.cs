@@ -11,7 +11,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
 	/// <summary>
 	/// <para>ViewModel for a list all CheckBoxes.</para>
 	/// </summary>
-	public class CheckBoxGroupControlViewModel : TypedParameterControlViewModel<CheckBoxControlViewModel>
+	public partial class CheckBoxGroupControlViewModel : TypedParameterControlViewModel<CheckBoxControlViewModel>
 	{
 		#region Nested Types
 
@@ -91,6 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
 
 		public string GroupName { get; set; }
 
+#if false // The methods are built from CheckBoxGroupControlViewModel.2.cs (the same code).
 		public override SydaRio.DtmManager.DtmUiMessages.ParameterUiInfo GetParameterValue()
 		{
 			ParameterUiInfo parameterUiInfo = new ParameterUiInfo();
@@ -199,5 +200,6 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
 					}
 			}
 		}
+#endif
 	}
 }

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brasatra.ModbusDevice.Dtm.Gui.ViewModel;
 using SydaRio.DtmManager.Gui.Controls;
 using SydaRio.DtmManager.Parameter;
 

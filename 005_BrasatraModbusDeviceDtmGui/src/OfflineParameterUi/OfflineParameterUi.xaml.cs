@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Fdt.Dtm;
-using SydaRio.DtmManager.Parameters;
-using SydaRio.DtmManager.Parameters.Abstractions;
-using SydaRio.DtmManager.TopicManagerModels;
 using OxyPlot.Wpf;
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi

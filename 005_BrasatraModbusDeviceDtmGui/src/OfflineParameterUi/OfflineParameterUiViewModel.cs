@@ -43,8 +43,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi
         /// </summary>
         private readonly ResourceToken[] ThemeTokens =
         {
-            new ResourceToken(GuiDtmResource.Lightlower, "Light"),
-            new ResourceToken(GuiDtmResource.Darklower, "Dark"),
+            new ResourceToken(string.Empty, "Light"),
+            new ResourceToken(string.Empty, "Dark"),
         };
 
         private UserControl _uiControl;
@@ -176,13 +176,13 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi
 
         protected override void CreateResourceTranslators()
         {
-            var dtmTranslator = new ResXResourceTranslator(GuiDtmResource.Manager, typeof(TextResources));
+            var dtmTranslator = new ResXResourceTranslator(string.Empty, typeof(TextResources));
             AddResourceTranslator(dtmTranslator);
 
             var resourceTranslatorParameter = ParameterModuleResourceCreator.CreateResourceTranslator();
             AddResourceTranslator(resourceTranslatorParameter);
 
-            DeviceModelResourceProvider = Shared.Resources.ResourceTranslator.GetDeviceModelResourceProvider(GuiDtmResource.Manager);
+            DeviceModelResourceProvider = Shared.Resources.ResourceTranslator.GetDeviceModelResourceProvider(string.Empty);
         }
 
         protected override void InitializeFdtDataSource()

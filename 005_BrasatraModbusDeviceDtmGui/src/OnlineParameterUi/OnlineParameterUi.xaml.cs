@@ -60,9 +60,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
 
         protected override UiOperationMode GetOperationMode()
         {
-            // Online mode reports Fluid, so the frame treats the view as live; every other mode
-            // reports Stationary.
-            return _viewModel.OperationMode == OperationMode.Online ? UiOperationMode.Fluid : UiOperationMode.Stationary;
+            // Online mode reports Online, so the frame treats the view as live; every other mode
+            // reports Offline.
+            return _viewModel.OperationMode == OperationMode.Online ? UiOperationMode.Online : UiOperationMode.Offline;
         }
 
         protected override void OnControlLoaded()

@@ -12,6 +12,8 @@ using System.Windows.Threading;
 using Fdt;
 using Fdt.Dtm;
 using Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.Pages;
+using Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages;
+using Brasatra.ModbusDevice.Dtm.Configuration;
 using Brasatra.ModbusDevice.Dtm.Shared;
 using Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage;
 using Brasatra.SharedLib.Dtm;
@@ -228,6 +230,44 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
 
         private void InsertSpecificPages()
         {
+            var requestMessages = new FdtList<DtmRequestMessage>();
+            // The electronics type of the device name chooses the device-specific pages, as in the
+            // offline editor. They follow the pages of CreatePageViewModels, and each is registered
+            // through RegisterPageRequest. The LCD page is added only for names starting with "AP".
+            if (DeviceCasing.GetDtmElectrnicType(DeviceName) == "Mpc3Modbus")
+            {
+                var mpcDashboardSelector = new PageSelectorItemViewModel(GuiT("Dashboard"), "MpcDashboard", typeof(MpcPages.Dashboard), new MpcPages.DashboardViewModel(), this) { IsSelected = false };
+                var mpcChartSelector = new PageSelectorItemViewModel(GuiT("Chart"), "MpcChartPage", typeof(MpcPages.ChartPage), new MpcPages.ChartPageViewModel(), this) { IsSelected = false };
+                var mpcProcessVariablesSelector = new PageSelectorItemViewModel(GuiT("ProcessVariables"), "MpcProcessVariables", typeof(MpcPages.ProcessVariables), new MpcPages.ProcessVariablesViewModel(), this) { IsSelected = false };
+                var mpcParametersSelector = new PageSelectorItemViewModel(GuiT("Parameters"), "Parameters", typeof(MpcPages.Parameters), new MpcPages.ParametersViewModel(), this) { IsSelected = false };
+                var mpcLimitsSelector = new PageSelectorItemViewModel(GuiT("Limits"), "Limits", typeof(MpcPages.Limits), new MpcPages.LimitsViewModel(), this) { IsSelected = false };
+                var mpcModbusSelector = new PageSelectorItemViewModel(GuiT("Modbus"), "Modbus", typeof(MpcPages.Modbus), new MpcPages.ModbusViewModel(), this) { IsSelected = false };
+                var mpcActionsSelector = new PageSelectorItemViewModel(GuiT("Actions"), "Actions", typeof(MpcPages.Actions), new MpcPages.ActionsViewModel(), this) { IsSelected = false };
+
+                PageSelectorViewModel.AddNode(mpcDashboardSelector);
+                PageSelectorViewModel.AddNode(mpcChartSelector);
+                PageSelectorViewModel.AddNode(mpcProcessVariablesSelector);
+                PageSelectorViewModel.AddNode(mpcParametersSelector);
+                PageSelectorViewModel.AddNode(mpcLimitsSelector);
+                PageSelectorViewModel.AddNode(mpcModbusSelector);
+                PageSelectorViewModel.AddNode(mpcActionsSelector);
+
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcDashboardSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcChartSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcProcessVariablesSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcParametersSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcLimitsSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcModbusSelector.Id });
+                requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcActionsSelector.Id });
+
+                if (DeviceName.StartsWith("AP"))
+                {
+                    var mpcLcdSelector = new PageSelectorItemViewModel(GuiT("Lcd"), "Lcd", typeof(MpcPages.Lcd), new MpcPages.LcdViewModel(), this) { IsSelected = false };
+                    PageSelectorViewModel.AddNode(mpcLcdSelector);
+                    requestMessages.Add(new RegisterPageRequest(InvokeId) { PageId = mpcLcdSelector.Id });
+                }
+            }
+            SendRequestMessages(requestMessages);
         }
 
         public void InsertUserPages()
@@ -510,7 +550,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
                 // page. It covers only parameter controls flagged as Refreshing.
                 if (_cyclicHistoricalReading && selectedPageId != ChartSelector.PageViewModel.PageId)
                 {
-                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Online, CancellableUiRequest.Refreshing,
+                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Online, CancellableUiRequest.Cancellable,
                                                                 (ControlViewModel model) =>
                                                                     (model is ParameterControlViewModel) &&
                                                                     ((ParameterControlViewModel) model).Refreshing,

@@ -3,6 +3,7 @@ using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Gui.Controls.PopupControls;
 using Brasatra.SharedLib.Dtm.PopupScenarios;
 using Fdt.Communication.Modbus;
+using Fdt;
 using Fdt.Dtm;
 using System.Windows;
 using System.Windows.Controls;
@@ -45,7 +46,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.PopupScenarios
         {
             var req = new FdtList<DtmRequestMessage>();
 
-            req.Add(new ExecuteFunctionRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId(), "Title")
+            req.Add(new ExecuteFunctionRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId(), Title)
             {
                 ModbusTransactionRequest = new ModbusWriteSingleCoilRequest(1017, true)
             });

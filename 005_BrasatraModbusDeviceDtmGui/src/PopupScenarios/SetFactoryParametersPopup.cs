@@ -34,7 +34,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.PopupScenarios
             FdtList<DtmRequestMessage> list = new FdtList<DtmRequestMessage>();
 
             // Writes true to coil 1019, the only device write this popup issues.
-            list.Add(new ExecuteFunctionRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId(), "Title")
+            list.Add(new ExecuteFunctionRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId(), Title)
             {
                 ModbusTransactionRequest = new ModbusWriteSingleCoilRequest(1019, true)
             });

@@ -18,7 +18,7 @@ namespace Brasatra.ModbusDevice.Dtm.Shared.Resources {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    public class TextResources {
+    internal class TextResources {
         
         private static global::System.Resources.ResourceManager resourceMan;
         

@@ -5,13 +5,7 @@ namespace Brasatra.MpcSpecific.Dtm.Model
         ZeroingPressure = 0,
         SetWP = 0xfd,
         RemoveWP = 0xfe,
-        HotReset = 0xff,
-        /// <summary>
-        /// Names used by the online actions page for the same actions.
-        /// </summary>
-        ZeroingPressureAction = ZeroingPressure,
-        WriteProtect = SetWP,
-        RemoveWriteProtect = RemoveWP
+        HotReset = 0xff
     }
 
     public enum CoefficientsTypes : byte

@@ -8,35 +8,13 @@ using SydaRio.DtmManager.Gui.ViewModel;
 
 namespace SydaRio.DtmManager.DtmUiMessages
 {
-    /// <summary>How a UI request may be cancelled or repeated (names as the user interfaces use them).</summary>
+    /// <summary>How a UI request runs: at once, or on a worker thread, where the user interface does not wait for it.</summary>
     public enum CancellableUiRequest
     {
-        /// <summary>Not cancellable.</summary>
+        /// <summary>Runs at once; the caller waits for the answer.</summary>
         No,
-        /// <summary>Cancellable.</summary>
-        Yes,
-        /// <summary>Cancellable.</summary>
-        Cancellable,
-        /// <summary>Cancellable by a different module.</summary>
-        CancellableByDifferentModule,
-        /// <summary>Cancellable by its nature.</summary>
-        InherentlyCancellable,
-        /// <summary>Cancels the previous request of the same kind if it is still in progress.</summary>
-        PreviousIfInProgress,
-        /// <summary>One request per instance.</summary>
-        Instance,
-        /// <summary>A message request.</summary>
-        Message,
-        /// <summary>A cyclic request.</summary>
-        Cyclic,
-        /// <summary>A refresh.</summary>
-        Refresh,
-        /// <summary>A refresh of control data.</summary>
-        RefreshControl,
-        /// <summary>A refresh that is in progress.</summary>
-        Refreshing,
-        /// <summary>A finished refresh.</summary>
-        RefreshDone
+        /// <summary>Runs on a worker thread.</summary>
+        Cancellable
     }
 
     /// <summary>Base of the requests a user interface sends to its DTM; carries the invoke id of the sending UI part.</summary>
@@ -120,7 +98,7 @@ namespace SydaRio.DtmManager.DtmUiMessages
 
         /// <summary>The value.</summary>
         [DataMember]
-        public SerializedValue SerializedValue { get; set; }
+        public SerializedValue SerializedValue { get; set; } = new SerializedValue();
 
         /// <summary>The label.</summary>
         [DataMember]

@@ -1,10 +1,9 @@
 using System;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.Parameter;
-using SydaRio.DtmManager.Dtm;
 using Brasatra.ModbusDevice.Dtm.Shared.EventArchive;
-using Brasatra.ModbusDevice.Dtm.Gui.ViewModel;
 using Brasatra.SharedLib.Dtm;
+using Fdt;
 using Fdt.Dtm;
 using Fdt.Types;
 using SydaRio.DtmManager.DtmUiMessages;

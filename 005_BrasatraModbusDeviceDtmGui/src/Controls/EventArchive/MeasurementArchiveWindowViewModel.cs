@@ -3,6 +3,7 @@ using Brasatra.ModbusDevice.Dtm.Shared.MeasureArchive;
 using Brasatra.SharedLib.Dtm;
 using SydaRio.DtmManager.Gui.ViewModel;
 using Ds = SydaRio.DtmManager.ParameterExposure.DataSource;
+using Fdt;
 using Fdt.Dtm;
 using Fdt.Types;
 using SydaRio.DtmManager.DtmUiMessages;

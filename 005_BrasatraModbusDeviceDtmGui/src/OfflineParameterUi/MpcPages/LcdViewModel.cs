@@ -1,7 +1,7 @@
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.Parameter;
-using SydaRio.DtmManager.Dtm;
 using Brasatra.MpcSpecific.Dtm;
+using Fdt;
 using Fdt.Dtm;
 using Fdt.Types;
 using SydaRio.DtmManager.DtmUiMessages;
@@ -45,7 +45,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.Lcd1VariableOfflineId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.Lcd2VariableOfflineId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.DecimalPointOfflineId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients6OfflineId, TextBoxType.DecimalType));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients6OfflineId, TextBoxType.Float));
         }
 
         public ComboBoxControlViewModel LocalOperation

@@ -1,7 +1,7 @@
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.Parameter;
-using SydaRio.DtmManager.Dtm;
 using Brasatra.MpcSpecific.Dtm;
+using Fdt;
 using Fdt.Dtm;
 using Fdt.Types;
 using SydaRio.DtmManager.DtmUiMessages;
@@ -17,7 +17,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
         /// </summary>
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DampingId,TextBoxType.DecimalType));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DampingId,TextBoxType.Float));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PrimaryVariableUnitOfflineId));
           
         }

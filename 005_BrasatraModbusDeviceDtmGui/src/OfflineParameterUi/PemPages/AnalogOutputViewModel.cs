@@ -15,11 +15,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.CurrentLoopModeId));
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.CurrentLoopAlarmEnabledId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.CurrentLoopAlarmId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserAlarmValueId, TextBoxType.Real));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserAlarmValueId, TextBoxType.Float));
             // These are the flow values at the two ends of the 4–20 mA range. With the usual
             // linear scaling, 0 at 4 mA and 100 at 20 mA put 50 at 12 mA.
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowFor4mAId, TextBoxType.Real));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowFor20mAId, TextBoxType.Real));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowFor4mAId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowFor20mAId, TextBoxType.Float));
         }
 
         protected override void CustomInitialize()

@@ -29,13 +29,13 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
             // The threshold takes a floating-point value, while the delay below accepts signed
             // integer input.
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput1ParamId, TextBoxType.Float)); //4
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput1DelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput1DelayId, TextBoxType.Integer));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.BinaryOutput1PolarityId));
 
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.BinaryOutput2EnabledId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.BinaryOutput2ModeId));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput2ParamId, TextBoxType.Float));//4
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput2DelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.BinaryOutput2DelayId, TextBoxType.Integer));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.BinaryOutput2PolarityId));
         }
 

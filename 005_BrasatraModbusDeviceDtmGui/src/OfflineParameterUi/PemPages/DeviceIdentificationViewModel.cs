@@ -1,8 +1,7 @@
-using SydaRio.DtmManager.DeviceDescription;
-using SydaRio.DtmManager.Dtm;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.ParameterExposure;
 using Brasatra.PemSpecific.Dtm;
+using Fdt;
 using Fdt.Dtm;
 using Fdt.Types;
 using SydaRio.DtmManager.DtmUiMessages;
@@ -22,11 +21,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         /// </summary>
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SerialNumberId, TextBoxType.StringType));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.HardwareVersionId, TextBoxType.DecimalType));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SoftwareVersionId,TextBoxType.DecimalType));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SoftwareRevisionId, TextBoxType.StringType));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FrontendHardwareVersionId, TextBoxType.StringType));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SerialNumberId, TextBoxType.String));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.HardwareVersionId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SoftwareVersionId,TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SoftwareRevisionId, TextBoxType.String));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FrontendHardwareVersionId, TextBoxType.String));
             // No TextBoxType is given for this control or the next, so they use the constructor's
             // default.
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.FrontendSoftwareVersionId));

@@ -41,16 +41,16 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         protected override void CreateControlData()
         {
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.LcdFilterModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LcdFilterDelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LcdFilterDelayId, TextBoxType.Integer));
 
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.CurrentLoopFilterModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.CurrentLoopFilterDelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.CurrentLoopFilterDelayId, TextBoxType.Integer));
 
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PwmFilterModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFilterDelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFilterDelayId, TextBoxType.Integer));
 
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.ModbusFilterModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ModbusFilterDelayId, TextBoxType.Signed));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ModbusFilterDelayId, TextBoxType.Integer));
         }
 
         #endregion //Controls Data
@@ -170,7 +170,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
                     {
                         if (VersionDifferences.IsParameterAvailable(revision, ParameterIds.PrefiltrationId))
                         {
-                            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PrefiltrationId, TextBoxType.Signed));
+                            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PrefiltrationId, TextBoxType.Integer));
                             Prefiltration = GetControlById<TextBoxControlViewModel>(ParameterIds.PrefiltrationId);
                             PrefiltrationVisibility = Visibility.Visible;
                         }

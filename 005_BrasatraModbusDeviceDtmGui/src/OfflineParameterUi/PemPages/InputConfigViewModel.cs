@@ -12,7 +12,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         {
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.InputEnabledId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.InputModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DelayId, TextBoxType.Number));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DelayId, TextBoxType.Integer));
         }
 
         protected override void CustomInitialize()

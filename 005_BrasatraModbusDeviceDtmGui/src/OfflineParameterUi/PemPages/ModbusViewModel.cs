@@ -12,7 +12,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         protected override void CreateControlData()
         {
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.ModbusEnabledId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ModbusAddressId, TextBoxType.Number));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ModbusAddressId, TextBoxType.Integer));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.BaudRateId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.ModbusModeId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.DataFormatId));

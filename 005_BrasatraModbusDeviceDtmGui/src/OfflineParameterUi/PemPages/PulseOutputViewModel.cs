@@ -23,11 +23,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         {
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.PulseOutputEnabledId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PulseOutputModeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PulseWidthId, TextBoxType.Number));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PulseWidthId, TextBoxType.Integer));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PulseOutputPolarityId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LiquidVolumePerPulseId, TextBoxType.Real));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmMinFlowId, TextBoxType.Real));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmMaxFlowId, TextBoxType.Real));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LiquidVolumePerPulseId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmMinFlowId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmMaxFlowId, TextBoxType.Float));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PwmOutputPolarityId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PwmOutputModeId));
         }
@@ -58,8 +58,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
             // An index of -1 means nothing is selected and is not written back. Writing only when
             // the value differs stops the index and value handlers from re-triggering each other.
             if (e.PropertyName == "PwmModeSelectedIndex" && PwmModeSelectedIndex != -1 && PwmOutputModeItemsSource != null)
-                if (PwmOutputMode.SelectedValue.Value != PwmModeEnumEnumerationEntry[PwmModeSelectedIndex].Value)
-                    PwmOutputMode.SelectedValue = PwmOutputModeItemsSource[PwmModeSelectedIndex];
+                if (PwmOutputMode.Value.Value != PwmModeEnumEnumerationEntry[PwmModeSelectedIndex].Value)
+                    PwmOutputMode.Value = PwmOutputModeItemsSource[PwmModeSelectedIndex];
             
         }
 
@@ -69,8 +69,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
             {
                 // If no item matches, FirstOrDefault gives null and IndexOf returns -1, which
                 // clears the selection.
-                if (PwmOutputModeItemsSource != null && PwmOutputMode.SelectedValue != null)
-                    PwmModeSelectedIndex = PwmOutputModeItemsSource.IndexOf(PwmOutputModeItemsSource.FirstOrDefault(i => i.Value == PwmOutputMode.SelectedValue.Value));
+                if (PwmOutputModeItemsSource != null && PwmOutputMode.Value != null)
+                    PwmModeSelectedIndex = PwmOutputModeItemsSource.IndexOf(PwmOutputModeItemsSource.FirstOrDefault(i => i.Value == PwmOutputMode.Value.Value));
             }
         }
 
@@ -95,14 +95,14 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
                 InitPwmOutputModes();
                 if (VersionDifferences.IsParameterAvailable(deviceRevision, ParameterIds.PwmFrequencyId))
                 {
-                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFrequencyId, TextBoxType.Real));
+                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFrequencyId, TextBoxType.Float));
                     PwmFrequency = GetControlById<TextBoxControlViewModel>(ParameterIds.PwmFrequencyId);
                     PwmFrequencyVisibility = Visibility.Visible;
                 }
 
                 if (VersionDifferences.IsParameterAvailable(deviceRevision, ParameterIds.PwmFillId))
                 {
-                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFillId, TextBoxType.Number));
+                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFillId, TextBoxType.Integer));
                     PwmFill = GetControlById<TextBoxControlViewModel>(ParameterIds.PwmFillId);
                     PwmFillVisibility = Visibility.Visible;
                 }

@@ -1,6 +1,7 @@
 using SydaRio.DtmManager.Gui.ViewModel;
 using System;
 using System.Collections.Generic;
+using Fdt;
 using Fdt.Dtm;
 using System.Threading;
 using SydaRio.DtmManager.ParameterExposure;
@@ -44,17 +45,17 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             // the page is loaded for the first time. Each load replaces them with new instances.
             ZeroingPressureCommand = new CommandHandler(() =>
             {
-                SendActionMessage(ModbusActions.ZeroingPressureAction);
+                SendActionMessage(ModbusActions.ZeroingPressure);
             }, true);
 
             SetWPCommand = new CommandHandler(() =>
             {
-                SendActionMessage(ModbusActions.WriteProtect);
+                SendActionMessage(ModbusActions.SetWP);
             }, true);
 
             RemoveWPCommand = new CommandHandler(() =>
             {
-                SendActionMessage(ModbusActions.RemoveWriteProtect);
+                SendActionMessage(ModbusActions.RemoveWP);
             }, true);
 
             HotResetCommand = new CommandHandler(() =>
@@ -155,9 +156,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Only controls marked Refreshing are read. CyclicReadMessageHandler re-arms the
                 // one-shot timer afterwards.
-                RefreshControlData(DataSource.Device, action: CancellableUiRequest.RefreshDone,
-                    input: model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing,
-                    handler: CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, cancellable: CancellableUiRequest.Cancellable,
+                    predicate: model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing,
+                    dtmResponseCallback: CyclicReadMessageHandler);
             }
             catch
             {

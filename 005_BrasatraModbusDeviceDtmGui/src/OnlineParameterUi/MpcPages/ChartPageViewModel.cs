@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Shared.DtmUiMessage;
+using Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages;
 using Fdt.Dtm;
 using Microsoft.Win32;
 using SydaRio.DtmManager.DtmUiMessages;
@@ -56,7 +57,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
 
             // A fresh PlotViewModel is created on every load, so points from an earlier visit are
             // dropped.
-            _chartComponent = new PlotViewModel();
+            ChartComponent = new PlotViewModel();
             this.ExportCommand = new CommandHandler(ExportDataRequest, true);
             GetHistoricalChartData();
         }
@@ -72,7 +73,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
 
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PvId, TextBoxType.SignedFloat));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PvId, TextBoxType.Float));
         }
 
         public TextBoxControlViewModel Pv
@@ -101,7 +102,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             try
             {
-                RefreshControlData(DataSource.Device, CancellableUiRequest.Message, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
 
                 GetChartData();
             }

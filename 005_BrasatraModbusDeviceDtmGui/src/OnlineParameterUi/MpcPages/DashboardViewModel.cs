@@ -62,11 +62,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
 
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PvId, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.tvId, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SvId, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UpperSensorLimitId, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LowerSensorLimitId, TextBoxType.SignedFloat));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PvId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.tvId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SvId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UpperSensorLimitId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LowerSensorLimitId, TextBoxType.Float));
         }
 
 	    public TextBoxControlViewModel Pv
@@ -99,7 +99,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             try
             {
                 // Thread-pool callback. Only controls with Refreshing set are read.
-                RefreshControlData(DataSource.Device, CancellableUiRequest.Message, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }

@@ -91,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Only ParameterControlViewModel controls with Refreshing set are reread.
                 // CyclicReadMessageHandler re-arms the timer.
-                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.RefreshControl, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }

@@ -1,6 +1,7 @@
 using SydaRio.DtmManager.Gui.ViewModel;
 using System;
 using System.Collections.Generic;
+using Fdt;
 using Fdt.Dtm;
 using System.Threading;
 using SydaRio.DtmManager.ParameterExposure;
@@ -112,9 +113,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Only controls marked Refreshing are read. The custom handler re-arms the timer
                 // once the responses arrive.
-                RefreshControlData(DataSource.Device, action: CancellableUiRequest.RefreshDone,
-                    input: model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing,
-                    handler: CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, cancellable: CancellableUiRequest.Cancellable,
+                    predicate: model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing,
+                    dtmResponseCallback: CyclicReadMessageHandler);
             }
             catch
             {

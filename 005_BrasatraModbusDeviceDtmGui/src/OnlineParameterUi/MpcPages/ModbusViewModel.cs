@@ -51,7 +51,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             if (e.PropertyName.Equals("Value"))
             {
-                BaudRateValue = BaudRates.SelectedValue;
+                BaudRateValue = BaudRates.Value;
             }
         }
 
@@ -103,7 +103,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 {
                     // Convert.ToByte throws unless each text is a whole number from 0 to 255. A
                     // null text becomes 0.
-                    ModbusTransactionRequest = Commands.Create.BuildModbusSetAddressRequest(Convert.ToByte(Address.Value), Convert.ToByte(AddressValue)),
+                    ModbusTransactionRequest = MpcSpecific.Dtm.Commands.Create.BuildModbusSetAddressRequest(Convert.ToByte(Address.Value), Convert.ToByte(AddressValue)),
                     DisplayAlarm = true
                 }
             };
@@ -119,7 +119,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 {
                     // Throws if BaudRateValue or ParityValue is still null, which lasts until the
                     // combo box reports its first Value change.
-                    ModbusTransactionRequest = Commands.Create.BuildModbusSetBaudParityRequest(Convert.ToByte(Address.Value), Convert.ToByte(BaudRateValue.Value), Convert.ToByte(ParityValue.Value)),
+                    ModbusTransactionRequest = MpcSpecific.Dtm.Commands.Create.BuildModbusSetBaudParityRequest(Convert.ToByte(Address.Value), Convert.ToByte(BaudRateValue.Value), Convert.ToByte(ParityValue.Value)),
                     DisplayLog = true
                 }
             };
@@ -202,7 +202,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Rereads only controls that are ParameterControlViewModel with Refreshing set.
                 // CyclicReadMessageHandler re-arms the timer.
-                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.RefreshControl, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }

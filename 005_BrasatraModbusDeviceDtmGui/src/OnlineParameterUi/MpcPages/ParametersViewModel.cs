@@ -65,13 +65,13 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         /// </summary>
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DampingId, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.MinSpanId, TextBoxType.SignedFloat));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DampingId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.MinSpanId, TextBoxType.Float));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.TransferFunctionCodeId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PrimaryVariableUnitId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients0Id, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients4Id, TextBoxType.SignedFloat));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients5Id, TextBoxType.SignedFloat));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients0Id, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients4Id, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients5Id, TextBoxType.Float));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.BusCommErrorCounterId, TextBoxType.UnsignedInteger));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.SlaveExceptionCounterId, TextBoxType.UnsignedInteger));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.RxModeCounterId, TextBoxType.UnsignedInteger));
@@ -142,7 +142,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             try
             {
-                RefreshControlData(DataSource.Device, CancellableUiRequest.Message, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }

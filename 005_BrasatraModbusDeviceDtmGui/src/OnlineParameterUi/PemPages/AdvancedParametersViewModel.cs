@@ -9,12 +9,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
     using Fdt.Dtm;
     using Brasatra.PemSpecific.Dtm;
     using Fdt.Datatypes;
-    using SydaRio.DtmManager.DtmBase;
     using SydaRio.DtmManager.DtmUiMessages;
     using SydaRio.DtmManager.Gui.ViewModel;
     using SydaRio.DtmManager.ParameterExposure;
-    using SydaRio.DtmManager.ParameterExposure.ParameterInformation;
-    using SydaRio.DtmManager.Utilities;
     using OxyPlot;
     using OxyPlot.Annotations;
     using OxyPlot.Axes;
@@ -122,12 +119,12 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         protected override void CreateControlData()
         {
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.SensorTypeId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QmaxId, TextBoxType.Double));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QminId, TextBoxType.Double));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VmaxId, TextBoxType.Double));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VminId, TextBoxType.Double));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.TPId, TextBoxType.Double));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.TMId, TextBoxType.Double));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QmaxId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QminId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VmaxId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VminId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.TPId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.TMId, TextBoxType.Float));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.AdminPinId, TextBoxType.String));
             ControlData.Add(new CheckBoxGroupControlViewModel(ParameterIds.ActiveAlarmsId, "Grupa", typeof(Brasatra.PemSpecific.Dtm.Flags.ActiveAlarms)));
         }

@@ -8,7 +8,6 @@ using Fdt.Dtm;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.ParameterExposure;
-using SydaRio.DtmManager.UiCreation.ModuleRegistry;
 using Brasatra.ModbusDevice.Dtm.Shared;
 using Brasatra.SharedLib.Dtm.Gui.Controls;
 

@@ -262,8 +262,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // Only ParameterControlViewModel instances with Refreshing set pass the predicate;
                 // other controls fail it.
                 RefreshControlData(DataSource.PhysicalDevice,
-                    refreshingPredicate: model => model is ParameterControlViewModel viewModel && viewModel.Refreshing,
-                    refreshCycleCallback: CyclicReadMessageHandler);
+                    predicate: model => model is ParameterControlViewModel viewModel && viewModel.Refreshing,
+                    dtmResponseCallback: CyclicReadMessageHandler);
             }
             catch
             {

@@ -91,8 +91,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     if (VersionDifferences.IsParameterAvailable(paramVersion, ParameterIds.ThresholdEmptyPipeId))
                     {
-                        ControlData.Add(new TextBoxControlViewModel(ParameterIds.ThresholdEmptyPipeId, TextBoxType.FloatingPoint));
-                        ControlData.Add(new TextBoxControlViewModel(ParameterIds.BasisEmptyPipeId, TextBoxType.FloatingPoint));
+                        ControlData.Add(new TextBoxControlViewModel(ParameterIds.ThresholdEmptyPipeId, TextBoxType.Float));
+                        ControlData.Add(new TextBoxControlViewModel(ParameterIds.BasisEmptyPipeId, TextBoxType.Float));
                         ControlData.Add(new CheckBoxControlViewModel(ParameterIds.QuickEmptyPipeInProgressId));
                         ControlData.Add(new CheckBoxControlViewModel(ParameterIds.QuickEmptyPipeStateId));
                         // These controls are added after CreateControlData, so they are held in
@@ -135,10 +135,10 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         protected override void CreateControlData()
         {
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.ZeroDetectionEnabledId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ZeroDetectionValueId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.ZeroDetectionValueId, TextBoxType.Float));
 
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.LowFlowDetectionEnabledId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LowLevelValueId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LowLevelValueId, TextBoxType.Float));
 
             ControlData.Add(new CheckBoxControlViewModel(ParameterIds.EmptyPipeDetectionEnabledId));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.EmptyPipeDetectionValueId, TextBoxType.Integer));
@@ -157,7 +157,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.FlowSpeedDisplayFormatId));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserUnitId, TextBoxType.String));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserUnitCoefficientUnitId, TextBoxType.String));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserUnitCoefficientId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserUnitCoefficientId, TextBoxType.Float));
         }
 
         public CheckBoxControlViewModel ZeroDetectionEnabled
@@ -329,7 +329,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         {
             try
             {
-                RefreshControlData(DataSource.Device, CancellableUiRequest.PreviousIfInProgress, control =>
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, control =>
                     (control is ParameterControlViewModel) && ((ParameterControlViewModel)control).Refreshing,
                     CyclicReadMessageHandler);
             }

@@ -3,12 +3,9 @@ using Brasatra.PemSpecific.Dtm;
 using Fdt;
 using Fdt.Datatypes;
 using Fdt.Dtm;
-using SydaRio.DtmManager.DtmBase;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.ParameterExposure;
-using SydaRio.DtmManager.ParameterExposure.ParameterInformation;
-using SydaRio.DtmManager.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -116,7 +113,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             
             // The composite date-time field plus six part controls. Each part id is DateTimeId
             // with a suffix, e.g. DateTimeId + "_HH" for the hours.
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DateTimeId, TextBoxType.CompositeDateTimeField));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DateTimeId, TextBoxType.Time));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.DateTimeId + "_HH", TextBoxType.Time));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.DateTimeId + "_mm", TextBoxType.Time));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.DateTimeId + "_ss", TextBoxType.Time));

@@ -449,7 +449,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         {
             try
             {
-                RefreshControlData(DataSource.Device, CancellableUiRequest.Cyclic, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using Brasatra.ModbusDevice.Dtm.Gui.Properties;
 using Brasatra.PemSpecific.Dtm;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Shared.DtmUiMessage;
@@ -8,6 +7,7 @@ using Fdt.Dtm;
 using Fdt;
 using Microsoft.Win32;
 using SydaRio.DtmManager;
+using ParameterExposure = SydaRio.DtmManager.ParameterExposure;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
 
@@ -63,7 +63,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
             // Each load creates a new plot, so points from an earlier visit are dropped and the
             // history is fetched again.
-            _chartComponent = new PlotViewModel();
+            ChartComponent = new PlotViewModel();
             ExportCommand = new CommandHandler(ExportDataRequest,true);
             GetHistoricalChartData();
         }        
@@ -106,7 +106,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
 
                 RefreshControlData(ParameterExposure.DataSource.Live,
-                    CancellableUiRequest.Instance,
+                    CancellableUiRequest.Cancellable,
                     model =>
                     {
                         if (!(model is ParameterControlViewModel)) return false;

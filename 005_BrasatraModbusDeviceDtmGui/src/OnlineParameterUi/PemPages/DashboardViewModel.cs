@@ -1,16 +1,14 @@
 using System.Threading;
 using System.Windows.Threading;
-using Brasatra.ModbusDevice.Dtm.Gui.Properties;
 using Brasatra.PemSpecific.Dtm;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Shared.DtmUiMessage;
 using Fdt.Dtm;
 using Fdt;
 using SydaRio.DtmManager;
+using ParameterExposure = SydaRio.DtmManager.ParameterExposure;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
-using SydaRio.DtmManager.Language;
-using SydaRio.Dtm.ViewModel;
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 {
@@ -96,7 +94,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // Only parameter controls with Refreshing set are read live. Other controls are
                 // skipped.
                 RefreshControlData(ParameterExposure.DataSource.Live,
-                    CancellableUiRequest.Instance,
+                    CancellableUiRequest.Cancellable,
                     model =>
                     {
                         if (!(model is ParameterControlViewModel)) return false;

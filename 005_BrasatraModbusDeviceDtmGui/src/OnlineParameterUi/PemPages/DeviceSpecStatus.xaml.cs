@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using Brasatra.SharedLib.Dtm.Gui.Helpers;
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 {

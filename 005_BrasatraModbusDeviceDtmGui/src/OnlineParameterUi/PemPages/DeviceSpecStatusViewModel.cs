@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading;
-using Brasatra.ModbusDevice.Dtm.Gui.Properties;
 using Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage;
 using Brasatra.PemSpecific.Dtm;
 using Brasatra.SharedLib.Dtm;
 using Fdt.Dtm;
 using Fdt;
 using SydaRio.DtmManager;
+using ParameterExposure = SydaRio.DtmManager.ParameterExposure;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
 using System.Windows;
@@ -188,7 +188,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                 // The live read runs on every tick, during init as well.
                 RefreshControlData(ParameterExposure.DataSource.Live,
-                CancellableUiRequest.Instance,
+                CancellableUiRequest.Cancellable,
                 model =>
                 {
                     if (!(model is ParameterControlViewModel)) return false;

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using Brasatra.SharedLib.Dtm.Gui.Helpers;
-using Brasatra.SharedLib.Dtm.Gui.Texts;
 
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages

@@ -40,9 +40,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         protected override void CreateControlData()
         {
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.FilterModeForQId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FilterConstatTimeId, TextBoxType.UnsignedShort));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DeviceWorkTimeId, TextBoxType.UnsignedInt));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserDeviceWorkTimeId, TextBoxType.UnsignedInt));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FilterConstatTimeId, TextBoxType.UnsignedInteger));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.DeviceWorkTimeId, TextBoxType.UnsignedInteger));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.UserDeviceWorkTimeId, TextBoxType.UnsignedInteger));
 
         }
 

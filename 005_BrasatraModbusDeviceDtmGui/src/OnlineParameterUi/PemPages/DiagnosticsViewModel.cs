@@ -324,7 +324,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                 if (VersionDifferences.IsParameterAvailable(pemVersion, ParameterIds.CurrentLoopValueId))
                 {
-                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.CurrentLoopValueId, TextBoxType.Display));
+                    ControlData.Add(new TextBoxControlViewModel(ParameterIds.CurrentLoopValueId, TextBoxType.ReadOnly));
                     CurrentLoopValue = GetControlById<TextBoxControlViewModel>(ParameterIds.CurrentLoopValueId);
                     VisibilityParamsG2 = Visibility.Visible;
                 }
@@ -363,17 +363,17 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         /// </summary>
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QId, TextBoxType.Display));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LoopCurrentTestId, TextBoxType.Display));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QId, TextBoxType.ReadOnly));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.LoopCurrentTestId, TextBoxType.ReadOnly));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PulseOutputModeTestId));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.PulseWidthTestId, TextBoxType.TwoDigit));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PulseOutputPolarityTestId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFrequencyTestId, TextBoxType.Display));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.PwmFrequencyTestId, TextBoxType.ReadOnly));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.PwmOutputPolarityTestId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.Output1StateId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.Output2StateId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.InputStateId));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowTestId, TextBoxType.Display));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.FlowTestId, TextBoxType.ReadOnly));
         }
 
         /// <summary>
@@ -576,7 +576,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             try
             {
                 //It is possible the timer was not disposed prior the dtmUI close.
-                RefreshControlData(DataSource.Device, SydaRio.DtmManager.DtmUiMessages.CancellableUiRequest.CancellableByDifferentModule, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, SydaRio.DtmManager.DtmUiMessages.CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch (Exception)
             {

@@ -7,12 +7,9 @@ using Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage;
 using Fdt;
 using Fdt.Communication.Modbus;
 using Fdt.Dtm;
-using SydaRio.DtmManager.Common;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
-using SydaRio.DtmManager.Interface;
 using SydaRio.DtmManager.ParameterExposure;
-using SydaRio.DtmManager.UiCreation.ModuleRegistry;
 using Brasatra.ModbusDevice.Dtm.Shared;
 using Brasatra.PemSpecific.Dtm;
 using System.ComponentModel;
@@ -65,12 +62,12 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         private void DosageControlModeChanged(object sender, PropertyChangedEventArgs e)
         {
             // With no selection the handler leaves the previous ModbusDosingEnabled unchanged.
-            if(DosageControlMode.SelectedValue != null)
+            if(DosageControlMode.Value != null)
             {
                 // Gives "True" only for applied values: control mode 2, dosing enabled, and no
                 // pending edit on either control. Example: mode 2 and enabled, but the user has
                 // unticked dosing without writing it; Modified is true, so the result is "False".
-                ModbusDosingEnabled = (DosageControlMode.SelectedValue.Value == 2 && DosageEnabled.Value && !DosageEnabled.Modified && !DosageControlMode.Modified) ? "True" : "False";
+                ModbusDosingEnabled = (DosageControlMode.Value.Value == 2 && DosageEnabled.Value && !DosageEnabled.Modified && !DosageControlMode.Modified) ? "True" : "False";
             }
         }
 

@@ -7,12 +7,9 @@ using Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage;
 using Fdt;
 using Fdt.Communication.Modbus;
 using Fdt.Dtm;
-using SydaRio.DtmManager.Common;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
-using SydaRio.DtmManager.Interface;
 using SydaRio.DtmManager.ParameterExposure;
-using SydaRio.DtmManager.UiCreation.ModuleRegistry;
 using Brasatra.ModbusDevice.Dtm.Shared;
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages

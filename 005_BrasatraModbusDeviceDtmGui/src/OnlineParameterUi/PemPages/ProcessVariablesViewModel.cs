@@ -64,19 +64,19 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
         protected override void CreateControlData()
         {
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.QId, TextBoxType.Float));
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.InfoFlagsId, TextBoxType.Hexadecimal));
 
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SId, TextBoxType.FloatingPoint));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SPlusId, TextBoxType.FloatingPoint));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SMinusId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SPlusId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.SMinusId, TextBoxType.Float));
 
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USId, TextBoxType.FloatingPoint));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USPlusId, TextBoxType.FloatingPoint));
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USMinusId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USPlusId, TextBoxType.Float));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.USMinusId, TextBoxType.Float));
 
           
-            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VId, TextBoxType.FloatingPoint));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.VId, TextBoxType.Float));
         }
 
         public TextBoxControlViewModel Q
@@ -128,7 +128,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         {
             try
             {
-                RefreshControlData(DataSource.Device, CancellableUiRequest.PreviousIfInProgress, control =>
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, control =>
                    (control is ParameterControlViewModel) && ((ParameterControlViewModel)control).Refreshing,
                     CyclicReadMessageHandler);
             }

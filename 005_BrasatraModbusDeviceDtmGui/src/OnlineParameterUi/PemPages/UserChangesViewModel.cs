@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.Windows;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.DtmUiMessage;
+using Fdt;
 using Fdt.Dtm;
 using SydaRio.DtmManager.DtmUiMessages;
 using SydaRio.DtmManager.Gui.ViewModel;
 using SydaRio.DtmManager.ParameterExposure;
 using System.Threading;
 using Brasatra.SharedLib.Dtm.Gui.Controls;
-using SydaRio.DtmManager.Formatters;
-using SydaRio.DtmManager.FunctionalBlocks;
 using SydaRio.DtmManager.Globalization;
-using SydaRio.DtmManager.Licenses;
-using Brasatra.SharedLib.Dtm.Device;
 using Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi;
 using Brasatra.PemSpecific.Dtm;
-using Brasatra.PemSpecific.Dtm.Formatters;
-using Brasatra.PemSpecific.Dtm.Util;
 
 namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 {

@@ -65,13 +65,7 @@ namespace Fdt.Dtm.Ui
         Offline,
 
         /// <summary>Online.</summary>
-        Online,
-
-        /// <summary>Switching between offline and online.</summary>
-        Fluid,
-
-        /// <summary>Fixed mode.</summary>
-        Stationary
+        Online
     }
 }
 
