@@ -201,12 +201,12 @@ namespace Brasatra.Dtm.Tests
         {
             FrameHost host = Connected("APC-2000ALM");
 
-            Send<ModbusFunctionResponse>(host, new ModbusFunctionRequest(InvokeId, ModbusActions.WriteProtect) { DisplayLog = true });
+            Send<ModbusFunctionResponse>(host, new ModbusFunctionRequest(InvokeId, ModbusActions.SetWP) { DisplayLog = true });
             Assert.Equal(1, host.Device.GetSetting("writeprotect"));
-            Send<ModbusFunctionResponse>(host, new ModbusFunctionRequest(InvokeId, ModbusActions.RemoveWriteProtect) { DisplayLog = true });
+            Send<ModbusFunctionResponse>(host, new ModbusFunctionRequest(InvokeId, ModbusActions.RemoveWP) { DisplayLog = true });
 
             Assert.Equal(0, host.Device.GetSetting("writeprotect"));
-            Assert.Equal(new[] { 0xFD, 0xFE }, UserLog(host).Select(r => (int)Enum.Parse(typeof(ModbusActions), r.ParamIdToken)));
+            Assert.Equal(new[] { "SetWP", "RemoveWP" }, UserLog(host).Select(r => r.ParamIdToken));
         }
 
         [Fact]
