@@ -23,6 +23,11 @@ namespace Brasatra.HartDevice.Dtm.Shared
         public const int OnlineParameterUiFunctionId = 6;
 
         /// <summary>
+        /// The resource name (module) of the texts; the same empty name the other callers pass.
+        /// </summary>
+        public const string ResourceName = "";
+
+        /// <summary>
         /// The HART6
         /// </summary>
         public const int Hart6 = 6;

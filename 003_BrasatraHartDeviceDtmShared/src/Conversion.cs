@@ -5,8 +5,13 @@ namespace Brasatra.HartDevice.Dtm.Shared
     /// <summary>
     /// Convesion helpers
     /// </summary>
-    public class Conversion
+    public static class Conversion
     {
+        /// <summary>
+        /// Size of a float in bytes.
+        /// </summary>
+        public const int SizeFloat = 4;
+
         /// <summary>
         /// Sets the value.
         /// </summary>
@@ -31,7 +36,7 @@ namespace Brasatra.HartDevice.Dtm.Shared
         /// <param name="buffer">The buffer.</param>
         /// <param name="index">The index.</param>
         /// <returns>The float value</returns>
-        public static float GetFloat(byte[] buffer, int index)
+        public static float GetFloat(this byte[] buffer, int index)
         {
             // Reads four big-endian bytes from index and reverses them into the order
             // BitConverter.ToSingle expects on a little-endian host.

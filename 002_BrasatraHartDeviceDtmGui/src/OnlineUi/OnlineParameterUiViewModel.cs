@@ -91,7 +91,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
 		{
 			var resXParameterTranslator = new ResXResourceTranslator(ResourceNameSpace, typeof(TextResources));
 			base.AddResourceTranslator(resXParameterTranslator);
-            DeviceModelResourceProvider = ResoureceTranslator.GetDeviceModelResourceProvider(Culture);
+            DeviceModelResourceProvider = ResoureceTranslator.GetDeviceModelResourceProvider("");
         }
 
         protected override void CreatePageViewModels()

@@ -49,14 +49,19 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
         #region Fields
         private DeviceModelBase _deviceModel;
         DeviceRevision _deviceRevision;
-        private readonly List<SharedLib.Dtm.MeasureModel> _historicalChartData = new List<SharedLib.Dtm.MeasureModel>();
-        private List<ParamChangeLogModel> _paramChangeLogsArray = new List<ParamChangeLogModel>();
+        // Preferences, chart samples, the user change log and the apply are shared with the HART DTM.
+        private readonly OnlineUiSharedHandling _shared;
+        private readonly List<SharedLib.Dtm.MeasureModel> _historicalChartData;
+        private List<ParamChangeLogModel> _paramChangeLogsArray;
         #endregion
         #region Constructor
         public OnlineUiMessageHandler(DeviceModelBase deviceModel)
             : base(deviceModel)
         {
             _deviceModel = deviceModel;
+            _shared = new OnlineUiSharedHandling(deviceModel);
+            _historicalChartData = _shared.HistoricalChartData;
+            _paramChangeLogsArray = _shared.ParamChangeLogs;
         }
         #endregion
 
@@ -441,9 +446,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
         #region DtmRequestHandlers
         private SavePreferencesResponse HandleSavePreferencesRequest(SavePreferencesRequest request)
         {
-            SharedLib.Dtm.XmlOperations xmlOperations = new XmlOperations();
-            xmlOperations.SavePreferences();
-            return new SavePreferencesResponse();
+            return _shared.HandleSavePreferencesRequest(request);
         }
         private DtmResponseMessage HandleExportChartDataRequest(ExportChartDataRequest request)
         {
@@ -473,42 +476,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
                 new Tuple<int, string>(0, PemSpecific.Dtm.ParameterIds.QId),
                 new Tuple<int, string>(0, MpcSpecific.Dtm.ParameterIds.PvId)
             };
-
-            // When an empty-sample request arrives and the last stored point is already NaN, it is
-            // removed first so repeated gaps do not pile up NaN points; this only runs when more
-            // than two points are stored.
-            if (_historicalChartData.Count > 2 && request is Brasatra.SharedLib.Dtm.Shared.DtmUiMessage.SetEmptyChartDataRequest)
-                if (double.IsNaN(_historicalChartData.LastOrDefault().Value) && request is
-                Brasatra.SharedLib.Dtm.Shared.DtmUiMessage.SetEmptyChartDataRequest)
-                    _historicalChartData.RemoveRange(_historicalChartData.Count - 1, 1);
-
-
-            foreach (var item in myTuple)
-            {
-                var param = _deviceModel.OnlineDataset.ParameterAccess.GetParameter(item.Item2) as FloatOnlineParameter;
-
-
-                if (param != null)
-                {
-                    SharedLib.Dtm.MeasureModel measureItem;
-                    // An empty-sample request stores NaN at the current time, giving a gap in the
-                    // plotted line rather than a false reading.
-                    if (request is Brasatra.SharedLib.Dtm.Shared.DtmUiMessage.SetEmptyChartDataRequest)
-                    {
-                        measureItem = new SharedLib.Dtm.MeasureModel() { DateTime = DateTime.Now, Value = double.NaN, Id = item.Item1 };
-                    }
-                    else
-                    {
-                        measureItem = new SharedLib.Dtm.MeasureModel() { DateTime = DateTime.Now, Value = param.Value, Id = item.Item1 };
-
-                    }
-                    chartData.Add(measureItem);
-                    // Every sample, real or NaN, is also kept in the history that the export and
-                    // historical requests read.
-                    _historicalChartData.Add(measureItem);
-                }
-            }
-            return new GetChartDataResponse() { ChartData = chartData };
+            return _shared.HandleGetChartDataRequest(chartData, request, myTuple);
         }
         private DtmResponseMessage HandleInitDiagnosticDeviceRequest(InitDiagnosticDeviceRequest initDiagnosticDeviceRequest)
         {
@@ -565,14 +533,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
         }
         private DtmResponseMessage HandleGetUserLogsRequest(GetUserLogsRequest req)
         {
-            GetUserLogsResponse outgoingResponse = new GetUserLogsResponse();
-            // The UI passes how many log records it already has; only newer ones are returned, and
-            // nothing is returned if it has as many or more.
-            if (_paramChangeLogsArray.Count - req.CurrentNumberOfRecords > 0)
-            {
-                outgoingResponse.NewRecords = _paramChangeLogsArray.GetRange(req.CurrentNumberOfRecords, _paramChangeLogsArray.Count - req.CurrentNumberOfRecords);
-            }
-            return outgoingResponse;
+            return _shared.HandleGetUserLogsRequest(req);
         }
         /// <summary>
         /// Handles an apply/undo-changes request from the DTM UI.
@@ -580,93 +541,8 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
         /// <returns>An apply-changes response, or an error response if the page is not registered.</returns>
         public DtmResponseMessage HandleCatchApplyChangesRequest(ApplyChangesRequest applyChangesRequest, ProgressCallback<FdtList<DtmResponseMessage>> progressCallback)
         {
-            var operationMode = this.OperationMode;
-            List<IWorkingCopy> list = new List<IWorkingCopy>();
-            List<ParamChangeLogModel> paramLogs = new List<ParamChangeLogModel>();
-            // In single-parameter online mode only the requesting page is applied; otherwise all
-            // registered working copies are.
-            if (operationMode == OperationMode.SingleParameterBasedOnline)
-            {
-                IWorkingCopy model = this.GetWorkingCopy(applyChangesRequest.PageId);
-                if (model == null)
-                {
-                    return new ErrorResponse(string.Format(CultureInfo.InvariantCulture, "A page with id {0} has not been registered.", new object[] { applyChangesRequest.PageId }));
-                }
-                list.Add(model);
-            }
-            else
-            {
-                list.AddRange(this.GetAllWorkingCopies());
-            }
-            foreach (IWorkingCopy workingCopy in list)
-            {
-                if (applyChangesRequest.Apply)
-                {
-                    List<string> catchItemsLogger = new List<string>();
-                    foreach (var item in workingCopy.ParameterAccess.AllParameters)
-                    {
-                        // Results are discarded; these reads appear to touch properties before the
-                        // dirty check.
-                        item.TryGetValue<bool>(29, true);
-                        item.TryGetValue<bool>(5, true);
-                        // Only dirty parameters get a change log entry, built before the base
-                        // apply writes them.
-                        if (item.IsDirty)
-                        {
-                            ParamChangeLogModel newLog = new ParamChangeLogModel(item);
-                            catchItemsLogger.Add(item.Id);
-
-                            if (item.HasProperty(17))
-                            {
-                                IParameter onlineParam = DeviceModel.OnlineDataset.ParameterAccess.GetParameter(item.Id);
-
-                                if (item is EnumerationOnlineParameter)
-                                {
-                                    EnumerationOnlineParameter enumParam = item as EnumerationOnlineParameter;
-                                    List<EnumerationEntry> enumEntries = ((EnumerationTypeParameter)enumParam).Entries.Cast<EnumerationEntry>().ToList();
-
-                                    // Enumeration values are logged by translated caption: new
-                                    // value from the working copy, old value from the online
-                                    // dataset's property 17.
-                                    newLog.NewValue = DeviceModel.ResourceProvider.TranslateToken(enumEntries.FirstOrDefault(item2 => item2.Value == enumParam.Value).Caption);
-
-                                    newLog.OldValue = DeviceModel.ResourceProvider.TranslateToken(enumEntries.FirstOrDefault(item2 => item2.Value
-                                        == onlineParam.GetProperty<int>(17)).Caption);
-                                }
-                                else
-                                {
-                                    newLog.NewValue = item.GetProperty<string>((ushort)17);
-                                    newLog.OldValue = onlineParam.GetProperty<string>((ushort)17);
-                                }
-                            }
-                            paramLogs.Add(newLog);
-                        }
-                    }
-                }
-                else
-                {
-                    workingCopy.UndoChanges();
-                }
-            }
-
-            // The base class does the actual apply or undo; error info is read only afterwards so
-            // it reflects the write result. The base response is not returned.
-            base.ProcessRequest(applyChangesRequest, progressCallback);
-            UpdateUserLogWithErrorInfo(paramLogs);
-            return new ApplyChangesResponse() { Apply = applyChangesRequest.Apply };
-        }
-        /// <summary>
-        /// Updates the log/logs with errorInfo, fetched from the current dataset.
-        /// </summary>
-        public void UpdateUserLogWithErrorInfo(List<ParamChangeLogModel> ParamChangesLogs)
-        {
-            foreach (var paramLog in ParamChangesLogs)
-            {
-                // Property 14 of the online parameter is read as the error text after the write.
-                var param = DeviceModel.OnlineDataset.ParameterAccess.GetParameter(paramLog.ParamIdToken);
-                paramLog.ErrorInfo = param.GetProperty<string>((ushort)14);
-                _paramChangeLogsArray.Add(paramLog);
-            }
+            return _shared.HandleApplyChangesRequest(applyChangesRequest, this.OperationMode, this.GetWorkingCopy, this.GetAllWorkingCopies,
+                () => base.ProcessRequest(applyChangesRequest, progressCallback));
         }
         private void LookForValidationError()
         {

@@ -1,9 +1,10 @@
-// Stand-in for the FDT frame's communication channel (the parent of the DTM on the bus): connections and transactions answered by the device stand-in in the same process.
+// Stand-in for the FDT frame's communication channel (the parent of the DTM on the bus): connections and transactions answered by the device stand-in (Modbus or HART) in the same process.
 using System;
 using System.Collections.Generic;
 
 using Fdt;
 using Fdt.Communication;
+using Fdt.Communication.Hart;
 using Fdt.Communication.Modbus;
 using Fdt.Dtm.Network.Modbus;
 
@@ -12,9 +13,9 @@ using FdtFrame.Devices;
 namespace FdtFrame
 {
     /// <summary>
-    /// The frame's channel to one simulated Modbus device: a connect request must name the
-    /// device's serial address (when the device has one); every transaction is answered by the
-    /// device.
+    /// The frame's channel to one simulated Modbus or HART device: a connect request must name the
+    /// device's serial address (when the device has one) or its polling address; every transaction
+    /// is answered by the device.
     /// </summary>
     public sealed class DeviceChannel : ICommunicationChannel
     {
@@ -36,12 +37,31 @@ namespace FdtFrame
             Device = device ?? throw new ArgumentNullException(nameof(device));
         }
 
+        /// <summary>
+        /// Initializes a new instance whose device the host sets once it knows the DTM's protocol.
+        /// </summary>
+        internal DeviceChannel()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance with a HART device.
+        /// </summary>
+        /// <param name="hartDevice">The HART device behind the channel.</param>
+        public DeviceChannel(HartDeviceSimulator hartDevice)
+        {
+            HartDevice = hartDevice ?? throw new ArgumentNullException(nameof(hartDevice));
+        }
+
         #endregion Constructors
 
         #region Properties
 
-        /// <summary>Gets the device behind the channel.</summary>
-        public ModbusDeviceSimulator Device { get; }
+        /// <summary>Gets the Modbus device behind the channel, or null.</summary>
+        public ModbusDeviceSimulator Device { get; internal set; }
+
+        /// <summary>Gets the HART device behind the channel, or null.</summary>
+        public HartDeviceSimulator HartDevice { get; internal set; }
 
         /// <summary>Gets the number of open connections.</summary>
         public int OpenConnections
@@ -65,17 +85,33 @@ namespace FdtFrame
         /// <inheritdoc />
         public Guid Connect(ConnectRequest request)
         {
-            var modbusRequest = request as ModbusConnectRequest;
-            if (modbusRequest == null)
+            if (HartDevice != null)
             {
-                throw new FdtOperationFailedException("The channel is a Modbus channel; it cannot connect with " + (request == null ? "no request" : request.GetType().Name) + ".");
-            }
+                var hartRequest = request as HartConnectRequest;
+                if (hartRequest == null)
+                {
+                    throw new FdtOperationFailedException("The channel is a HART channel; it cannot connect with " + (request == null ? "no request" : request.GetType().Name) + ".");
+                }
 
-            var serialAddress = modbusRequest.DeviceAddress as ModbusDeviceSerialAddress;
-            byte deviceAddress = Device.GetSetting("address");
-            if (serialAddress != null && deviceAddress != 0 && serialAddress.Address != deviceAddress)
+                if (hartRequest.PollingAddress != HartDevice.PollingAddress)
+                {
+                    throw new FdtOperationFailedException("No device answers at polling address " + hartRequest.PollingAddress + ".");
+                }
+            }
+            else
             {
-                throw new FdtOperationFailedException("No device answers at serial address " + serialAddress.Address + ".");
+                var modbusRequest = request as ModbusConnectRequest;
+                if (modbusRequest == null)
+                {
+                    throw new FdtOperationFailedException("The channel is a Modbus channel; it cannot connect with " + (request == null ? "no request" : request.GetType().Name) + ".");
+                }
+
+                var serialAddress = modbusRequest.DeviceAddress as ModbusDeviceSerialAddress;
+                byte deviceAddress = Device.GetSetting("address");
+                if (serialAddress != null && deviceAddress != 0 && serialAddress.Address != deviceAddress)
+                {
+                    throw new FdtOperationFailedException("No device answers at serial address " + serialAddress.Address + ".");
+                }
             }
 
             var reference = Guid.NewGuid();
@@ -113,7 +149,7 @@ namespace FdtFrame
             var responses = new FdtList<TransactionResponse>();
             foreach (TransactionRequest request in requests)
             {
-                responses.Add(Device.Answer(request));
+                responses.Add(HartDevice != null ? HartDevice.Answer(request) : Device.Answer(request));
                 lock (_sync)
                 {
                     TransactionCount++;

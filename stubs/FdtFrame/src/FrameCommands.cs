@@ -359,10 +359,41 @@ namespace FdtFrame
                 return;
             }
 
+            // A response without a data contract: each property, with lists and data contract values written out.
             foreach (PropertyInfo property in response.GetType().GetProperties())
             {
-                Print(property.Name + "\t" + property.GetValue(response));
+                object value = property.GetValue(response);
+                var items = value as System.Collections.IEnumerable;
+                if (items == null || value is string)
+                {
+                    PrintValue(property.Name, value, knownTypes);
+                    continue;
+                }
+
+                Print(property.Name);
+                foreach (object item in items)
+                {
+                    PrintValue("  -", item, knownTypes);
+                }
             }
+        }
+
+        private void PrintValue(string name, object value, IList<Type> knownTypes)
+        {
+            if (value == null || !value.GetType().IsDefined(typeof(DataContractAttribute), false))
+            {
+                Print(name + "\t" + value);
+                return;
+            }
+
+            Print(name);
+            var settings = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true, ConformanceLevel = ConformanceLevel.Fragment };
+            using (XmlWriter writer = XmlWriter.Create(_output, settings))
+            {
+                new DataContractSerializer(value.GetType(), knownTypes).WriteObject(writer, value);
+            }
+
+            Print(string.Empty);
         }
 
         private void Params(string which)
