@@ -19,6 +19,11 @@ namespace Brasatra.HartUniversal.Dtm
     public class DeviceModel : DeviceModelBase
     {
         /// <summary>
+        /// Function id of the offline UI editor; it ties the UiFunction to its audit-trail entry.
+        /// </summary>
+        private const int ShowOfflineParams = Constants.OfflineParameterUiFunctionId;
+
+        /// <summary>
         /// Function id of the online UI editor; it ties the UiFunction to its audit-trail entry.
         /// </summary>
         private const int ShowOnlineParams = Constants.OnlineParameterUiFunctionId;
@@ -100,15 +105,23 @@ namespace Brasatra.HartUniversal.Dtm
                 FunctionItems = new FdtList<Fdt.Dtm.Functions.FunctionItem>()
             };
 
-            // The online editor is enabled only while the device is communicating.
+            // The offline editor is always enabled; the online editor only while the device is
+            // communicating, and it opens by default then.
+            var offlineUiFunction = new Fdt.Dtm.Functions.UiFunction(ShowOfflineParams, "Offline Parameters", true, false)
+            {
+                Descriptor = "Editor for offline parameters.",
+                ApplicationId = Fdt.ApplicationId.OfflineParameterize
+            };
             var onlineUiFunction = new Fdt.Dtm.Functions.UiFunction(ShowOnlineParams, "Online Parameters", CommunicationProvider.IsDtmOnline(), false)
             {
                 Descriptor = "Editor for online parameters.",
                 ApplicationId = Fdt.ApplicationId.OnlineParameterize
             };
+            functionInfo.FunctionItems.Add(offlineUiFunction);
             functionInfo.FunctionItems.Add(onlineUiFunction);
+            AddSupportedAuditTrailFunction(ShowOfflineParams, false);
             AddSupportedAuditTrailFunction(ShowOnlineParams, true);
-            functionInfo.DefaultFunctionId = onlineUiFunction.FunctionId;
+            functionInfo.DefaultFunctionId = CommunicationProvider.IsDtmOnline() ? onlineUiFunction.FunctionId : offlineUiFunction.FunctionId;
 
             SetFunctionInfo(functionInfo);
         }
@@ -151,7 +164,13 @@ namespace Brasatra.HartUniversal.Dtm
             // Measured values are read only; the fixed current is only written (command 40).
             AddFloatParameter(ParameterIds.PrimaryVariableId, T(ParameterIds.PrimaryVariableId), 0, C(""), false, true, false, true, true);
             AddFloatParameter(ParameterIds.PrimaryVariableLoopCurrentId, T(ParameterIds.PrimaryVariableLoopCurrentId), 0, C("mA"), false, true, false, true, true);
+            AddFloatParameter(ParameterIds.SecondaryVariableId, T(ParameterIds.SecondaryVariableId), 0, C(""), false, true, false, true, true);
+            AddFloatParameter(ParameterIds.ThirdVariableId, T(ParameterIds.ThirdVariableId), 0, C(""), false, true, false, true, true);
             AddFloatParameter(ParameterIds.FourthVariableId, T(ParameterIds.FourthVariableId), 0, C(""), false, true, false, true, true);
+            foreach (string id in new[] { ParameterIds.UniversalRevisionId, ParameterIds.DeviceRevisionId, ParameterIds.SoftwareRevisionId, ParameterIds.HardwareRevisionId, ParameterIds.DeviceIdentificationNumberId })
+            {
+                AddIntParameter(id, T(id), 0, C(""), false, true, false, true, false);
+            }
             AddFloatParameter(ParameterIds.FixedCurrentId, T(ParameterIds.FixedCurrentId), 0, C("mA"), true, false, true, false, false);
 
             string electronicType = _deviceModel.ElectronicType ?? string.Empty;

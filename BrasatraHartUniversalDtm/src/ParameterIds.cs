@@ -14,8 +14,33 @@ namespace Brasatra.HartUniversal.Dtm
         /// <summary>The loop current of the primary variable (mA).</summary>
         public const string PrimaryVariableLoopCurrentId = "PrimaryVariableLoopCurrent";
 
+        /// <summary>The secondary variable.</summary>
+        public const string SecondaryVariableId = "SecondaryVariable";
+
+        /// <summary>The third (tertiary) variable.</summary>
+        public const string ThirdVariableId = "ThirdVariable";
+
         /// <summary>The fourth (quaternary) variable.</summary>
         public const string FourthVariableId = "FourthVariable";
+
+        #endregion
+
+        #region Identification (command 0)
+
+        /// <summary>The HART revision the device implements (command 0 byte 4).</summary>
+        public const string UniversalRevisionId = "UniversalRevision";
+
+        /// <summary>The device revision (command 0 byte 5).</summary>
+        public const string DeviceRevisionId = "DeviceRevision";
+
+        /// <summary>The software revision (command 0 byte 6).</summary>
+        public const string SoftwareRevisionId = "SoftwareRevision";
+
+        /// <summary>The hardware revision (command 0 byte 7, upper five bits).</summary>
+        public const string HardwareRevisionId = "HardwareRevision";
+
+        /// <summary>The device identification number (command 0 bytes 9 to 11).</summary>
+        public const string DeviceIdentificationNumberId = "DeviceIdentificationNumber";
 
         #endregion
 

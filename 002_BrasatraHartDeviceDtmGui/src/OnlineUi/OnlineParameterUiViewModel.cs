@@ -8,7 +8,6 @@ using Fdt.Dtm.CommonComponent.Infrastructure;
 using Fdt.Dtm.CommonComponent.Infrastructure.DtmOperations;
 using SydaRio.DtmManager.Gui;
 using SydaRio.DtmManager.Gui.Controls;
-using SydaRio.DtmManager.Gui.ViewModel.Manual;
 using SydaRio.DtmManager.DtmUiMessages;
 using Brasatra.SharedLib.Dtm.DtmUiMessage;
 using Brasatra.SharedLib.Dtm.Shared.DtmUiMessage;
@@ -21,7 +20,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Brasatra.SharedLib.Dtm.Resources;
 using Brasatra.SharedLib.Dtm.Tools;
 using Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages;
 using Brasatra.HartDevice.Dtm.Gui.Resources;
@@ -36,8 +34,6 @@ using System.Reflection;
 using ResoureceTranslator = Brasatra.HartDevice.Dtm.Shared.Resources.ResoureceTranslator;
 using System.Collections;
 using Brasatra.SharedLib.Dtm.DtmUiMessage;
-using Brasatra.HartDevice.Dtm.Shared.MspSpecificUi;
-using SydaRio.DtmManager.Gui.ViewModel.Phase;
 
 namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
 {
@@ -391,7 +387,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
 
                 var requestMessages = new FdtList<DtmRequestMessage>();
                 // The revision is requested only after the control has loaded. Its response fills
-                // DeviceHartRevision in ProcessMessages.
+                // DeviceHartRevision and DeviceCpuRevision in ProcessMessages.
                 requestMessages.Add(new InitDeviceRevisionRequest(InvokeId));
                 SendRequestMessages(requestMessages);
             };
@@ -565,7 +561,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
                 // reading is on and the chart page is not the selected page.
                 if (_cyclicHistoricalReading && pageId != ChartSelector.PageViewModel.PageId)
                 {
-                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Device, CancellableUiRequest.Refresh, (m) => m is ParameterControlViewModel && ((ParameterControlViewModel)m).Refreshing, CyclicReadMessageHandler);
+                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, (m) => m is ParameterControlViewModel && ((ParameterControlViewModel)m).Refreshing, CyclicReadMessageHandler);
                 }
                 GetChartContorlData();
             }
@@ -703,6 +699,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
                 if (dtmResponseMessage is InitDeviceRevisionResponse)
                 {
                     DeviceHartRevision = (dtmResponseMessage as InitDeviceRevisionResponse).HartRevision;
+                    DeviceCpuRevision = DeviceHartRevision?.DeviceCpuSoftRevision;
                     return;
                 }
                 else if (dtmResponseMessage is GetLastAlarmsResponse)

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using SydaRio.DtmManager.Gui.ViewModel;
-using SydaRio.DtmManager.Gui.ViewModel.Impl;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Gui.Controls;
 using Brasatra.SharedLib.Dtm.Gui.Controls.PopupControls;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using SydaRio.DtmManager.Gui.ViewModel;
-using SydaRio.DtmManager.Gui.ViewModel.Impl;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Gui.Controls;
 using Brasatra.SharedLib.Dtm.Gui.Controls.PopupControls;
@@ -20,9 +19,7 @@ using Fdt.Frame.Types;
 using Brasatra.HartDevice.Dtm.Shared;
 using System.Globalization;
 using Brasatra.HartUniversal.Dtm;
-using Brasatra.HartDevice.Dtm.Gui.Interfaces;
 using SydaRio.DtmManager.Globalization;
-using Brasatra.HartDevice.Dtm.Gui.Interfaces;
 using Brasatra.HartDevice.Dtm.Gui.Resources;
 using Brasatra.HartUniversal.Dtm.Commands;
 

@@ -1,6 +1,5 @@
 namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
 {
-    using Brasatra.HartDevice.Dtm.Shared.Commands;
     using Brasatra.HartDevice.Dtm.Shared.SilTest;
     using Brasatra.HartUniversal.Dtm.Commands;
     using Brasatra.SharedLib.Dtm;

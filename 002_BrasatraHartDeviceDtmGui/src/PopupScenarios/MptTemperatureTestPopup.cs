@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Brasatra.HartDevice.Dtm.Gui.Controls.PopupControls;
 using Brasatra.HartDevice.Dtm.Gui.Resources;
 using Brasatra.HartDevice.Dtm.Shared;
 using Brasatra.HartDevice.Dtm.Shared.DtmUiMessage;

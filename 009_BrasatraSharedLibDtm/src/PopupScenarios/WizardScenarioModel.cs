@@ -1,13 +1,15 @@
 using System.Collections.Generic;
 using System.Windows;
+using SydaRio.DtmManager.Gui.ViewModel;
 
 namespace Brasatra.SharedLib.Dtm.PopupScenarios
 {
     /// <summary>
     /// Base of a wizard scenario: its slides, built by the derived class from a
-    /// <see cref="WizardScenarios"/>, and the handling of the device's replies.
+    /// <see cref="WizardScenarios"/>, and the handling of the device's replies; its slides bind to
+    /// its properties.
     /// </summary>
-    public abstract class WizardScenarioModel
+    public abstract class WizardScenarioModel : ViewModelElement
     {
         #region Properties
 

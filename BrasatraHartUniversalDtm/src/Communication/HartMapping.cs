@@ -30,7 +30,8 @@ namespace Brasatra.HartUniversal.Dtm.Communication
 
     /// <summary>
     /// Reads and writes parameters in one batch of HART commands:
-    /// command 3 (PV at data byte 5, loop current at 0, QV at 20, units before each variable),
+    /// command 0 (identification: revisions at data bytes 4 to 7, device id at 9),
+    /// command 3 (loop current at 0, PV at data byte 5, SV at 10, TV at 15, QV at 20, units before each variable),
     /// command 40 (fixed current, float), command 141 (Mpc loop current trim points, two floats),
     /// commands 142/143 (Mpt input range, sensor connection and CJC type, one byte each) and
     /// command 80 (Mpt sensor trim points of input 1 or 2: variable, unit, lower, upper).
@@ -39,7 +40,8 @@ namespace Brasatra.HartUniversal.Dtm.Communication
     {
         #region Fields
 
-        private static readonly string[] DynamicVariableIds = { ParameterIds.PrimaryVariableId, ParameterIds.PrimaryVariableLoopCurrentId, ParameterIds.FourthVariableId };
+        private static readonly string[] DynamicVariableIds = { ParameterIds.PrimaryVariableId, ParameterIds.PrimaryVariableLoopCurrentId, ParameterIds.SecondaryVariableId, ParameterIds.ThirdVariableId, ParameterIds.FourthVariableId };
+        private static readonly string[] IdentificationIds = { ParameterIds.UniversalRevisionId, ParameterIds.DeviceRevisionId, ParameterIds.SoftwareRevisionId, ParameterIds.HardwareRevisionId, ParameterIds.DeviceIdentificationNumberId };
         private static readonly string[] CurrentTrimIds = { MpcIds.CurrentLowerTrimPointId, MpcIds.CurrentUpperTrimPointId };
         private static readonly string[] InputConfigurationIds = { MptIds.InputRangesId, MptIds.SensorConnectionsId, MptIds.CJCTypesId };
         private static readonly string[][] SensorTrimIds =
@@ -83,6 +85,11 @@ namespace Brasatra.HartUniversal.Dtm.Communication
             var requests = new FdtList<TransactionRequest>();
             var reads = new HashSet<string>(ReadRequests.Select(r => r.ParameterId));
             var writes = new HashSet<string>(WriteRequests.Select(r => r.ParameterId));
+
+            if (reads.Overlaps(IdentificationIds))
+            {
+                Add(requests, HartTransactions.ReadUniqueIdentifier, null, IdentificationIds);
+            }
 
             if (reads.Overlaps(DynamicVariableIds))
             {
@@ -160,7 +167,20 @@ namespace Brasatra.HartUniversal.Dtm.Communication
                 case HartTransactions.ReadDynamicVariables:
                     SetFloat(ParameterIds.PrimaryVariableLoopCurrentId, data, 0, null);
                     SetFloat(ParameterIds.PrimaryVariableId, data, 5, data.Length > 4 ? HartTransactions.UnitText(data[4]) : null);
+                    SetFloat(ParameterIds.SecondaryVariableId, data, 10, data.Length > 9 ? HartTransactions.UnitText(data[9]) : null);
+                    SetFloat(ParameterIds.ThirdVariableId, data, 15, data.Length > 14 ? HartTransactions.UnitText(data[14]) : null);
                     SetFloat(ParameterIds.FourthVariableId, data, 20, data.Length > 19 ? HartTransactions.UnitText(data[19]) : null);
+                    break;
+                case HartTransactions.ReadUniqueIdentifier:
+                    if (data.Length >= 12)
+                    {
+                        SetInt(ParameterIds.UniversalRevisionId, data[4]);
+                        SetInt(ParameterIds.DeviceRevisionId, data[5]);
+                        SetInt(ParameterIds.SoftwareRevisionId, data[6]);
+                        SetInt(ParameterIds.HardwareRevisionId, data[7] >> 3);
+                        SetInt(ParameterIds.DeviceIdentificationNumberId, (int)Conversion.Get24BitUInt(data, 9));
+                    }
+
                     break;
                 case (byte)CommandNumbers.LoopTest:
                     SetFloat(ParameterIds.FixedCurrentId, data, 0, null);
@@ -199,6 +219,15 @@ namespace Brasatra.HartUniversal.Dtm.Communication
         private float Float(string id)
         {
             return ((FloatOnlineParameter)WorkingCopy.ParameterAccess.GetParameter(id)).Value;
+        }
+
+        private void SetInt(string id, int value)
+        {
+            var parameter = WorkingCopy.ParameterAccess.GetParameter(id) as IntOnlineParameter;
+            if (parameter != null)
+            {
+                parameter.Value = value;
+            }
         }
 
         private void SetFloat(string id, byte[] data, int index, string unit)

@@ -3,10 +3,11 @@ using Brasatra.HartDevice.Dtm.Shared;
 namespace Brasatra.HartUniversal.Dtm.ParameterExposure
 {
     /// <summary>
-    /// Function id of the online UI function, which the UI message handler is linked to.
+    /// Function ids of the two UI functions, which the UI message handlers are linked to.
     /// </summary>
     internal enum LinkedFunctions
     {
+        OfflineParameters = Constants.OfflineParameterUiFunctionId,
         OnlineParameters = Constants.OnlineParameterUiFunctionId
     }
 }

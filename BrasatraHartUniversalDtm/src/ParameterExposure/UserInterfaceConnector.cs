@@ -11,8 +11,8 @@ namespace Brasatra.HartUniversal.Dtm.ParameterExposure
 {
     /// <summary>
     /// The user interface connector of the HART DTM: it knows every UI message of the HART shared
-    /// assembly and of the shared library, and hands the online UI function's requests to the
-    /// online message handler.
+    /// assembly and of the shared library, and hands each UI function's requests to its message
+    /// handler.
     /// </summary>
     class UserInterfaceConnector : UserInterfaceConnectorBase
     {
@@ -74,6 +74,8 @@ namespace Brasatra.HartUniversal.Dtm.ParameterExposure
         {
             switch (functionId)
             {
+                case (int)LinkedFunctions.OfflineParameters:
+                    return new OfflineUiMessageHandler(DeviceModel);
                 case (int)LinkedFunctions.OnlineParameters:
                     return new OnlineUiMessageHandler(DeviceModel);
                 default:

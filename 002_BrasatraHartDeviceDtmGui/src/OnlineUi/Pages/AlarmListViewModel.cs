@@ -12,8 +12,6 @@ using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.Gui.Controls;
 using Brasatra.SharedLib.Dtm.DtmUiMessage;
 using Brasatra.SharedLib.Dtm.Shared.DtmUiMessage;
-using Brasatra.SharedLib.Dtm.Shared.Parameter;
-using Brasatra.HartDevice.Dtm.Shared.Parameter;
 
 namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
 {

@@ -1,8 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using Brasatra.SharedLib.Dtm.DataObjects.HartProtocol;
 using Brasatra.HartDevice.Dtm.Shared;
-using Brasatra.HartDevice.Dtm.Shared.DataObject.ApplicationData;
 
 namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
 {

@@ -2,7 +2,6 @@
 
 using System;
 using System.Windows;
-using Brasatra.HartDevice.Dtm.Gui.OnlineUi.Windows;
 using Brasatra.HartDevice.Dtm.Shared;
 using Brasatra.HartUniversal.Dtm;
 using Brasatra.MptSpecific.Dtm;
@@ -145,8 +144,8 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
             base.ControlData.Add(new ComboBoxControlViewModel(MptParameterIds.InputRangesId));
             base.ControlData.Add(new ComboBoxControlViewModel(MptParameterIds.SensorConnectionsId));
             base.ControlData.Add(new ComboBoxControlViewModel(MptParameterIds.CJCTypesId));
-            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableLoopCurrentId, TextBoxType.Single));
-            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableId, TextBoxType.Single));
+            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableLoopCurrentId, TextBoxType.Float));
+            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableId, TextBoxType.Float));
         }
 
         #endregion
@@ -204,7 +203,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
                 // Only parameter controls whose Refreshing flag is set are read live. The
                 // confirmation goes to CyclicReadMessageHandler, which is the only place that
                 // re-arms the timer.
-                RefreshControlData(DataSource.Live, CancellableUiRequest.Yes, model => (model is ParameterControlViewModel) && ((ParameterControlViewModel) model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Live, CancellableUiRequest.Cancellable, model => (model is ParameterControlViewModel) && ((ParameterControlViewModel) model).Refreshing, CyclicReadMessageHandler);
             }
             catch
             {

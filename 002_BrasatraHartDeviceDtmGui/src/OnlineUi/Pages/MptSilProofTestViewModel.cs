@@ -5,8 +5,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
-using Brasatra.HartDevice.Dtm.Gui.Helper;
-using Brasatra.HartDevice.Dtm.Gui.OnlineUi.Windows;
 using Brasatra.HartDevice.Dtm.Gui.SilTest;
 using Brasatra.HartDevice.Dtm.Gui.SilTest.SilReport;
 using Brasatra.HartDevice.Dtm.Shared;
@@ -178,7 +176,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
             // SensorConnections must be registered here because PageControlLoaded reads it to set
             // Input2Visibility.
             base.ControlData.Add(new ComboBoxControlViewModel(MptParameterIds.SensorConnectionsId));
-            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableLoopCurrentId, TextBoxType.Single));
+            base.ControlData.Add(new TextBoxControlViewModel(HartUniversalParameterIds.PrimaryVariableLoopCurrentId, TextBoxType.Float));
         }
 
         #endregion

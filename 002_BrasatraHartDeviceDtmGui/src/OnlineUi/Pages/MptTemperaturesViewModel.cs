@@ -86,7 +86,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
         {
             try
             {
-                this.RefreshControlData(DataSource.Device, CancellableUiRequest.InherentlyCancellable, model =>
+                this.RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model =>
                 {
                     return model is ParameterControlViewModel &&
                            ((ParameterControlViewModel)model).Refreshing;

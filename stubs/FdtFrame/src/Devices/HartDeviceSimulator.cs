@@ -402,6 +402,18 @@ namespace FdtFrame.Devices
 
                     response.Data = new[] { data[0] }.Concat(Bytes((byte)trim[0], trim[1])).Concat(Bytes(trim[2])).ToArray();
                     break;
+                case 82:
+                    // Device variable, trim point (1 lower, 2 upper), unit, value; the answer echoes it.
+                    if (!SensorTrim.TryGetValue(data[0], out trim) || data[1] < 1 || data[1] > 2)
+                    {
+                        response.ResponseCode = InvalidSelection;
+                        break;
+                    }
+
+                    trim[data[1]] = GetFloat(data, 3);
+                    ConfigurationChanged();
+                    response.Data = data.Take(7).ToArray();
+                    break;
                 case 140:
                     response.Data = (byte[])CpuRevision.Clone();
                     break;
@@ -461,6 +473,7 @@ namespace FdtFrame.Devices
             {
                 case 40: case 45: case 46: case 51: return 4;
                 case 54: case 80: return 1;
+                case 82: return 7;
                 case 143: return 3;
                 case 189: return 7;
                 case 201: return 6;

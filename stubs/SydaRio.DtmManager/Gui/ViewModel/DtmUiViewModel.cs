@@ -12,8 +12,18 @@ using SydaRio.DtmManager.Globalization;
 
 namespace SydaRio.DtmManager.Gui.ViewModel
 {
+    /// <summary>The culture of a user interface, as its popups follow it.</summary>
+    public interface ICurrentCultureInfo
+    {
+        /// <summary>The culture the user interface shows.</summary>
+        CultureInfo CurrentCulture { get; }
+
+        /// <summary>Raised when <see cref="CurrentCulture"/> changed.</summary>
+        event EventHandler CurrentCultureChanged;
+    }
+
     /// <summary>A root view model as its pages see it.</summary>
-    public interface IDtmUiViewModel
+    public interface IDtmUiViewModel : ICurrentCultureInfo
     {
         /// <summary>The invoke id of the root view model's own requests.</summary>
         Guid InvokeId { get; }
@@ -30,6 +40,7 @@ namespace SydaRio.DtmManager.Gui.ViewModel
     {
         private readonly ResourceProvider _resourceProvider = new ResourceProvider();
         private readonly Dictionary<Guid, Action<DtmResponseMessage>> _receivers = new Dictionary<Guid, Action<DtmResponseMessage>>();
+        private readonly List<Task> _pendingOperations = new List<Task>();
         private UserInterfaceFunctionComponent _component;
         private string _deviceName;
         private CultureInfo _currentCulture = CultureInfo.CurrentUICulture;
@@ -49,6 +60,9 @@ namespace SydaRio.DtmManager.Gui.ViewModel
 
         /// <summary>How the user interface works with the data sets.</summary>
         public OperationMode OperationMode { get; }
+
+        /// <summary>The module name of the user interface's own texts (the default module).</summary>
+        public string ResourceNameSpace { get; } = string.Empty;
 
         /// <summary>The page tree.</summary>
         public PageSelectorViewModel PageSelector { get; }
@@ -219,7 +233,29 @@ namespace SydaRio.DtmManager.Gui.ViewModel
         /// <summary>Sends the requests on a worker thread, so that a slow device does not block the UI.</summary>
         protected void SendCancellableRequestMessages(FdtList<DtmRequestMessage> requestMessages)
         {
-            Task.Run(() => SendRequestMessages(requestMessages));
+            lock (_pendingOperations)
+            {
+                _pendingOperations.RemoveAll(task => task.IsCompleted);
+                _pendingOperations.Add(Task.Run(() => SendRequestMessages(requestMessages)));
+            }
+        }
+
+        /// <summary>Waits until the requests sent by <see cref="SendCancellableRequestMessages"/> have been answered.</summary>
+        public void WaitForPendingOperations()
+        {
+            Task[] pending;
+            lock (_pendingOperations)
+            {
+                pending = _pendingOperations.ToArray();
+            }
+            try
+            {
+                Task.WaitAll(pending);
+            }
+            catch (AggregateException)
+            {
+                // A failed request has ended too; its failure is its sender's.
+            }
         }
 
         /// <summary>Translates a token of the UI's own texts.</summary>

@@ -1,0 +1,11 @@
+using SydaRio.DtmManager.Gui.ViewModel;
+
+namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
+{
+    /// <summary>
+    /// Other settings page of the Mpc electronics; no first-commit file implies its content, so it has its title only.
+    /// </summary>
+    public class MpcOthersViewModel : PageViewModel
+    {
+    }
+}
