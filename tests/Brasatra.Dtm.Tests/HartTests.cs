@@ -448,6 +448,29 @@ namespace Brasatra.Dtm.Tests
             Assert.Equal(new byte[] { 5, 3, 0 }, Run(host, Command(142)).ResposneBuffer);
         }
 
+        [Fact]
+        public void SetSensorTrimWritesTheChosenInputsTrimPoint()
+        {
+            FrameHost host = Host(Li);
+            byte unit = Run(host, new ExecuteCommandRequest(InvokeId) { PopupTitleToken = "SetSensorTrim", CommandId = 80, CommunicationData = new byte[] { 1 }, DisplayLog = false, ActionTokenName = "SetSensorTrim" }).ResposneBuffer[1];
+            var data = new byte[3 + Conversion.SizeFloat];
+            data[0] = 1;
+            data[1] = 2;
+            data[2] = unit;
+            Conversion.SetFloat(75f, data, 3);
+            var write = new ExecuteCommandRequest(InvokeId) { PopupTitleToken = "SetSensorTrim", CommandId = 82, CommunicationData = data, DisplayLog = true, ActionTokenName = "SetSensorTrim", NewValue = "75" };
+            write.ParameterIds.Add(MptIds.SensorUpperTrimPointInput2Id);
+            var read = new ReadParametersRequest(InvokeId);
+            read.ParameterIds.Add(MptIds.SensorUpperTrimPointInput2Id);
+
+            Assert.Equal(0, Run(host, write).Code);
+            var response = Send<ReadParametersResponse>(host, read);
+
+            Assert.Equal(75f, response.ParameterUiInfos.Single().SerializedValue.Deserialize());
+            ParamChangeLogModel record = UserLog(host).Single();
+            Assert.Equal(new[] { "SetSensorTrim", "75" }, new[] { record.ParamIdToken, record.NewValue });
+        }
+
         [Theory]
         [InlineData(20.66f)]
         [InlineData(-50f)]
