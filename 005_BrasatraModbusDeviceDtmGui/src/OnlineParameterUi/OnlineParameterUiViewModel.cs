@@ -550,7 +550,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
                 // page. It covers only parameter controls flagged as Refreshing.
                 if (_cyclicHistoricalReading && selectedPageId != ChartSelector.PageViewModel.PageId)
                 {
-                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Online, CancellableUiRequest.Cancellable,
+                    ChartSelector.PageViewModel.RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable,
                                                                 (ControlViewModel model) =>
                                                                     (model is ParameterControlViewModel) &&
                                                                     ((ParameterControlViewModel) model).Refreshing,
@@ -707,7 +707,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
                         PageSelectorViewModel.Iterate((IPageSelectorNode node, object state) =>
                         {
                             if (node.PageViewModel != null)
-                                node.PageViewModel.RefreshControlData(DataSource.Online);
+                                node.PageViewModel.RefreshControlData(DataSource.Device);
                         });
                     }
 

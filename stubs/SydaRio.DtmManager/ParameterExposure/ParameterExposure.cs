@@ -28,37 +28,13 @@ using SydaRio.DtmManager.Parameter.Types;
 
 namespace SydaRio.DtmManager.ParameterExposure
 {
-    /// <summary>Where a user interface reads parameter values from (names as the user interfaces use them).</summary>
+    /// <summary>Where a user interface reads parameter values from.</summary>
     public enum DataSource
     {
-        /// <summary>The offline data set.</summary>
-        Offline,
-        /// <summary>The offline data set.</summary>
-        DataSourceOffline,
-        /// <summary>The offline data set of the device.</summary>
-        OfflineDevice,
-        /// <summary>The online data set (cache of the device).</summary>
-        Online,
-        /// <summary>The values last stored.</summary>
+        /// <summary>The values the DTM holds (last read or stored).</summary>
         Cache,
-        /// <summary>The values last stored, or the defaults.</summary>
-        CachedOrDefault,
-        /// <summary>The values last stored.</summary>
-        LastStored,
-        /// <summary>The page's data container.</summary>
-        DataContainer,
-        /// <summary>The parameter set.</summary>
-        ParameterSet,
-        /// <summary>The raw data.</summary>
-        RawData,
         /// <summary>Read from the device.</summary>
-        Device,
-        /// <summary>Read from the device.</summary>
-        DataSourceDevice,
-        /// <summary>Read from the device.</summary>
-        PhysicalDevice,
-        /// <summary>Read from the device (live value).</summary>
-        Live
+        Device
     }
 
     /// <summary>Device access shared by the exposure classes: parameter reads and writes through a <see cref="CommunicationJob"/>.</summary>
@@ -67,7 +43,7 @@ namespace SydaRio.DtmManager.ParameterExposure
         /// <summary>True if <paramref name="source"/> asks for values read from the device.</summary>
         public static bool IsDeviceSource(DataSource source)
         {
-            return source == DataSource.Device || source == DataSource.DataSourceDevice || source == DataSource.PhysicalDevice || source == DataSource.Live;
+            return source == DataSource.Device;
         }
 
         /// <summary>The value of a parameter as invariant text.</summary>

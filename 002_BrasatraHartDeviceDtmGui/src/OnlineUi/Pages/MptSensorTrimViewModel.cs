@@ -203,7 +203,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
                 // Only parameter controls whose Refreshing flag is set are read live. The
                 // confirmation goes to CyclicReadMessageHandler, which is the only place that
                 // re-arms the timer.
-                RefreshControlData(DataSource.Live, CancellableUiRequest.Cancellable, model => (model is ParameterControlViewModel) && ((ParameterControlViewModel) model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => (model is ParameterControlViewModel) && ((ParameterControlViewModel) model).Refreshing, CyclicReadMessageHandler);
             }
             catch
             {

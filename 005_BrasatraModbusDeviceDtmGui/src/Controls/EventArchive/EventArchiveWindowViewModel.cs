@@ -74,7 +74,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.Controls.EventArchive
                 var updateEM = eventMessage as OfflineDataUpdateMessage;
                 if (updateEM != null)
                 {
-                    RefreshControlData(Ds.OfflineDevice);
+                    RefreshControlData(Ds.Cache);
                 }
             }
         }

@@ -31,7 +31,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
         public override void PageControlLoaded()
         {
             base.PageControlLoaded();
-            RefreshControlData(Ds.OfflineDevice);
+            RefreshControlData(Ds.Cache);
         }
 
         /// <summary>
@@ -91,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
                 var updateEM = eventMessage as OfflineDataUpdateMessage;
                 if (updateEM != null)
                 {
-                    RefreshControlData(Ds.OfflineDevice);
+                    RefreshControlData(Ds.Cache);
                 }
             }
         }

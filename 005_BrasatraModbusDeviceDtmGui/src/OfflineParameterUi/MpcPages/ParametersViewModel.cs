@@ -33,7 +33,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
         public override void PageControlLoaded()
         {
             base.PageControlLoaded();
-            RefreshControlData(Ds.OfflineDevice);
+            RefreshControlData(Ds.Cache);
         }
 
         public TextBoxControlViewModel UpperRangeValue
@@ -59,7 +59,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.MpcPages
                 var updateEM = eventMessage as OfflineDataUpdateMessage;
                 if (updateEM != null)
                 {
-                    RefreshControlData(Ds.OfflineDevice);
+                    RefreshControlData(Ds.Cache);
                 }
             }
         }

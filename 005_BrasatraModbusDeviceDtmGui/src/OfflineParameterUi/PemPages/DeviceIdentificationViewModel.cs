@@ -45,7 +45,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
         public override void PageControlLoaded()
         {
             base.PageControlLoaded();
-            RefreshControlData(Ds.OfflineDevice);
+            RefreshControlData(Ds.Cache);
         }
         
         public TextBoxControlViewModel SerialNumber
@@ -92,7 +92,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi.PemPages
                 var updateEM = eventMessage as OfflineDataUpdateMessage;
                 if (updateEM != null)
                 {
-                    RefreshControlData(Ds.OfflineDevice);
+                    RefreshControlData(Ds.Cache);
                 }
             }
         }

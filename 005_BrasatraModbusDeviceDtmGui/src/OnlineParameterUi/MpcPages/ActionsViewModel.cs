@@ -189,7 +189,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 // data.
                 if (item is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.Offline);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

@@ -48,7 +48,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             base.PageControlLoaded();
             // Initial values come from the data container, not the device. The device is first
             // read on the first tick.
-            RefreshControlData(DataSource.DataContainer);
+            RefreshControlData(DataSource.Cache);
             lock (_cyclicReadTimer)
             {
                 _pageLoaded = true;
@@ -183,7 +183,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 if (message is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.DataContainer);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

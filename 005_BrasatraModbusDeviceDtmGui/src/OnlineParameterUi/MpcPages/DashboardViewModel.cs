@@ -126,7 +126,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 // message.
                 if (message is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.DataContainer);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             base.PageControlLoaded();
             // After this full device read, the cyclic reads start one tick later.
-            RefreshControlData(DataSource.DataSourceDevice);
+            RefreshControlData(DataSource.Device);
             lock (_cyclicReadTimer)
             {
                 _pageLoaded = true;
@@ -91,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Only ParameterControlViewModel controls with Refreshing set are reread.
                 // CyclicReadMessageHandler re-arms the timer.
-                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }
@@ -122,7 +122,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 if (message is OfflineDataUpdateMessage)
                 {
                     // Each OfflineDataUpdateMessage in the batch triggers its own offline refresh.
-                    RefreshControlData(DataSource.DataSourceOffline);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

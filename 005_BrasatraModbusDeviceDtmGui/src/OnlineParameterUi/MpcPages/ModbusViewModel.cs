@@ -87,7 +87,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             base.PageControlLoaded();
             // Full device read first. The cyclic reads start one tick later.
-            RefreshControlData(DataSource.DataSourceDevice);
+            RefreshControlData(DataSource.Device);
             lock (_cyclicReadTimer)
             {
                 _pageLoaded = true;
@@ -202,7 +202,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Rereads only controls that are ParameterControlViewModel with Refreshing set.
                 // CyclicReadMessageHandler re-arms the timer.
-                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }
@@ -234,7 +234,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 if (message is OfflineDataUpdateMessage)
                 {
                     // One offline refresh runs for each OfflineDataUpdateMessage in the batch.
-                    RefreshControlData(DataSource.DataSourceOffline);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

@@ -169,7 +169,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 // Each such message in the batch triggers its own reload from the data container.
                 if (message is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.DataContainer);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

@@ -45,7 +45,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
         {
             base.PageControlLoaded();
             // Full device read first. The first cyclic read follows one tick later.
-            RefreshControlData(DataSource.DataSourceDevice);
+            RefreshControlData(DataSource.Device);
             lock (_cyclicReadTimer)
             {
                 _pageLoaded = true;
@@ -95,7 +95,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             {
                 // Only ParameterControlViewModel controls with Refreshing set are reread.
                 // CyclicReadMessageHandler re-arms the timer.
-                RefreshControlData(DataSource.DataSourceDevice, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch { }
         }
@@ -126,7 +126,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 if (message is OfflineDataUpdateMessage)
                 {
                     // One offline refresh runs per OfflineDataUpdateMessage in the batch.
-                    RefreshControlData(DataSource.DataSourceOffline);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

@@ -53,7 +53,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             base.PageControlLoaded();
             // Fills the controls from raw data before the first device poll, which comes a second
             // later.
-            RefreshControlData(DataSource.RawData);
+            RefreshControlData(DataSource.Cache);
 
             // The same lock as in CyclicReadMessageHandler and PageControlUnloaded, so _pageLoaded
             // and re-arming cannot interleave with unload.
@@ -95,7 +95,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                     isParamVersionDone = true;
                     // Runs once, after the revision is known: a single read from the device on top
                     // of the raw-data refresh done at load.
-                    RefreshControlData(DataSource.PhysicalDevice);
+                    RefreshControlData(DataSource.Device);
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 // Only ParameterControlViewModel instances with Refreshing set pass the predicate;
                 // other controls fail it.
-                RefreshControlData(DataSource.PhysicalDevice,
+                RefreshControlData(DataSource.Device,
                     predicate: model => model is ParameterControlViewModel viewModel && viewModel.Refreshing,
                     dtmResponseCallback: CyclicReadMessageHandler);
             }
@@ -298,7 +298,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // once per matching message in the batch.
                 if (message is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.RawData);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

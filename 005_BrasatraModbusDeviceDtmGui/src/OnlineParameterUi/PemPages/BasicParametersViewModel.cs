@@ -359,7 +359,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 // Each offline data update reloads all controls from the stored values, not from
                 // the device.
-                if (eventMessage is OfflineDataUpdateMessage) RefreshControlData(DataSource.LastStored);
+                if (eventMessage is OfflineDataUpdateMessage) RefreshControlData(DataSource.Cache);
             }
         }
 

@@ -173,7 +173,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             base.PageControlLoaded();
             // Values are read once here before cyclic reading starts, so the page is filled
             // without waiting a full tick.
-            RefreshControlData(DataSource.Online);
+            RefreshControlData(DataSource.Device);
 
             // _pageLoaded is set under the lock before arming, so a response handler running at
             // the same moment sees a consistent state.
@@ -209,7 +209,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                         isParamVersionDone = true;
                         // Rereads the controls once the revision is known.
-                        RefreshControlData(DataSource.Online);
+                        RefreshControlData(DataSource.Device);
                     }
 
                 }
@@ -471,7 +471,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         }
 
         /// <summary>
-        /// Each OfflineDataUpdateMessage in a batch triggers its own reread from DataSource.Online,
+        /// Each OfflineDataUpdateMessage in a batch triggers its own reread from DataSource.Device,
         /// so several in one batch mean several rereads.
         /// </summary>
         protected override void HandleDtmSpecificEvent(FdtList<DtmEventMessage> eventMessages)
@@ -482,7 +482,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 if (message is OfflineDataUpdateMessage)
                 {
-                    RefreshControlData(DataSource.Online);
+                    RefreshControlData(DataSource.Device);
                 }
             }
         }

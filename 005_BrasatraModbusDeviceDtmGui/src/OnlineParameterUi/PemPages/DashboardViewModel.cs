@@ -48,7 +48,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             // Load initial control data. This like all other synchronous methods
             // calls will return only after this got fully processed and all control
             // data is available.
-            RefreshControlData(ParameterExposure.DataSource.CachedOrDefault);
+            RefreshControlData(ParameterExposure.DataSource.Cache);
 
             // start seperate thread for cyclic reading to avoid many client server fights
             // for locking the device access
@@ -93,7 +93,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                 // Only parameter controls with Refreshing set are read live. Other controls are
                 // skipped.
-                RefreshControlData(ParameterExposure.DataSource.Live,
+                RefreshControlData(ParameterExposure.DataSource.Device,
                     CancellableUiRequest.Cancellable,
                     model =>
                     {
@@ -135,7 +135,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     // the event says we should update views with input type offline data
                     // get values from the dtm cache
-                    RefreshControlData(ParameterExposure.DataSource.CachedOrDefault);
+                    RefreshControlData(ParameterExposure.DataSource.Cache);
                 }
             }
         }

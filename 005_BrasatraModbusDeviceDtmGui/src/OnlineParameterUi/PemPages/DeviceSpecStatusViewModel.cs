@@ -187,7 +187,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 }
 
                 // The live read runs on every tick, during init as well.
-                RefreshControlData(ParameterExposure.DataSource.Live,
+                RefreshControlData(ParameterExposure.DataSource.Device,
                 CancellableUiRequest.Cancellable,
                 model =>
                 {
@@ -261,7 +261,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     // the event says we should update views with input type offline data
                     // get values from the dtm cache
-                    RefreshControlData(ParameterExposure.DataSource.CachedOrDefault);
+                    RefreshControlData(ParameterExposure.DataSource.Cache);
                 }
             }
         }
@@ -272,7 +272,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 if (dtmResponseMessage is InitDiagnosticDeviceResponse)
                 {
-                    RefreshControlData(ParameterExposure.DataSource.CachedOrDefault);
+                    RefreshControlData(ParameterExposure.DataSource.Cache);
                     InitStatus = (dtmResponseMessage as InitDiagnosticDeviceResponse).Status;
                     _notInitializedWaitToRefresh = (dtmResponseMessage as InitDiagnosticDeviceResponse).Success;
                     // Cleared even when Success is false, so the next tick sends the init again.

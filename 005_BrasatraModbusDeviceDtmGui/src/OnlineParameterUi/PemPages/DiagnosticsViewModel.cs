@@ -624,7 +624,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     // An offline data update refreshes the controls from the parameter set, not
                     // from the device.
-                    RefreshControlData(DataSource.ParameterSet);
+                    RefreshControlData(DataSource.Cache);
                 }
             }
         }

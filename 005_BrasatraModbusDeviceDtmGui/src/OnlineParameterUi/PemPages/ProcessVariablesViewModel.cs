@@ -40,7 +40,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             base.PageControlLoaded();
             // Shows stored values first; device values arrive with the first cyclic read, one tick
             // later.
-            RefreshControlData(DataSource.LastStored);
+            RefreshControlData(DataSource.Cache);
 
             lock (_cyclicReadTimer)
             {
@@ -157,7 +157,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             foreach (var eventMessage in eventMessages)
             {
                 // Each offline data update reloads all controls from stored values.
-                if (eventMessage is OfflineDataUpdateMessage) RefreshControlData(DataSource.LastStored);
+                if (eventMessage is OfflineDataUpdateMessage) RefreshControlData(DataSource.Cache);
             }
         }
 
