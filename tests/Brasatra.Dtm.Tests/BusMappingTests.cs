@@ -120,6 +120,14 @@ namespace Brasatra.Dtm.Tests
             return Path.Combine(dir.FullName, "stubs", "FdtFrame", "devices", name);
         }
 
+        /// <summary>A temporary copy of the device file <paramref name="name"/>, changed by <paramref name="change"/>.</summary>
+        internal static string DeviceFile(string name, Func<string, string> change)
+        {
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + "-" + name);
+            File.WriteAllText(file, change(File.ReadAllText(DeviceFile(name))));
+            return file;
+        }
+
         private static string Describe(TransactionRequest request)
         {
             switch (request)

@@ -32,10 +32,10 @@ namespace Brasatra.Dtm.Tests
     {
         private static readonly TimeSpan Timeout = TimeSpan.FromSeconds(30);
 
-        private static FrameHost Host(string deviceType = "PEM-1000", string address = "1")
+        internal static FrameHost Host(string deviceType = "PEM-1000", string address = "1", string deviceFile = null)
         {
-            string file = deviceType.StartsWith("PEM") ? "pem-1000.txt" : "apc-2000alm.txt";
-            FrameHost host = FrameHost.Create(typeof(DeviceModel).Assembly, deviceType, BusMappingTests.DeviceFile(file), address);
+            string file = deviceFile ?? BusMappingTests.DeviceFile(deviceType.StartsWith("PEM") ? "pem-1000.txt" : "apc-2000alm.txt");
+            FrameHost host = FrameHost.Create(typeof(DeviceModel).Assembly, deviceType, file, address);
             host.Logger.Print = false;
             return host;
         }

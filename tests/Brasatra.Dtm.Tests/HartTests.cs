@@ -37,13 +37,8 @@ namespace Brasatra.Dtm.Tests
 
         private static FrameHost Host(string deviceType = Apc, Func<string, string> change = null, string address = "0")
         {
-            string file = BusMappingTests.DeviceFile(deviceType == Apc ? "apc-2000alw-safety.txt" : "li-24g-safety.txt");
-            if (change != null)
-            {
-                string copy = Path.Combine(Path.GetTempPath(), "hart-" + Guid.NewGuid().ToString("N") + ".txt");
-                File.WriteAllText(copy, change(File.ReadAllText(file)));
-                file = copy;
-            }
+            string name = deviceType == Apc ? "apc-2000alw-safety.txt" : "li-24g-safety.txt";
+            string file = change == null ? BusMappingTests.DeviceFile(name) : BusMappingTests.DeviceFile(name, change);
 
             FrameHost host = FrameHost.Create(typeof(DeviceModel).Assembly, deviceType, file, address);
             host.Logger.Print = false;

@@ -32,9 +32,7 @@ namespace Brasatra.Dtm.Tests
 
         private static FrameHost Connected(string deviceType = "PEM-1000", string deviceFile = null)
         {
-            string file = deviceFile ?? BusMappingTests.DeviceFile(deviceType.StartsWith("PEM") ? "pem-1000.txt" : "apc-2000alm.txt");
-            FrameHost host = FrameHost.Create(typeof(DeviceModel).Assembly, deviceType, file, "1");
-            host.Logger.Print = false;
+            FrameHost host = FrameJobTests.Host(deviceType, "1", deviceFile);
             host.DeviceModel.CommunicationProvider.EndConnect(host.DeviceModel.CommunicationProvider.BeginConnect(null, null));
             return host;
         }
@@ -54,14 +52,6 @@ namespace Brasatra.Dtm.Tests
             DtmResponseMessage response = host.DeviceModel.UserInterfaceAdapter.SendMessage(function, request);
             Assert.IsType<T>(response);
             return (T)response;
-        }
-
-        /// <summary>A copy of the PEM device file, changed by <paramref name="change"/>.</summary>
-        private static string DeviceFile(Func<string, string> change)
-        {
-            string file = Path.Combine(Path.GetTempPath(), "pem-" + Guid.NewGuid().ToString("N") + ".txt");
-            File.WriteAllText(file, change(File.ReadAllText(BusMappingTests.DeviceFile("pem-1000.txt"))));
-            return file;
         }
 
         /// <summary>Reads the archive record counts from the device, as the archive page does before a download.</summary>
@@ -174,7 +164,7 @@ namespace Brasatra.Dtm.Tests
         [Fact]
         public void ExecuteFunctionThatTheDeviceRefusesLeavesTheCoil()
         {
-            FrameHost host = Connected("PEM-1000", DeviceFile(text => text + "\nwriteprotect 1\n"));
+            FrameHost host = Connected("PEM-1000", BusMappingTests.DeviceFile("pem-1000.txt", text => text + "\nwriteprotect 1\n"));
 
             Send<ExecuteFunctionResponse>(host, new ExecuteFunctionRequest(InvokeId, "StartDosing") { ModbusTransactionRequest = new ModbusWriteSingleCoilRequest(1037, true) });
 
@@ -238,7 +228,7 @@ namespace Brasatra.Dtm.Tests
         [Fact]
         public void ArchiveReadThatTheDeviceRefusesGivesNoItems()
         {
-            string file = DeviceFile(text => string.Join("\n", text.Split('\n').Where(line => !line.StartsWith("event"))) + "\nint32 5503 10\n");
+            string file = BusMappingTests.DeviceFile("pem-1000.txt", text => string.Join("\n", text.Split('\n').Where(line => !line.StartsWith("event"))) + "\nint32 5503 10\n");
             FrameHost host = Connected("PEM-1000", file);
             ReadArchiveCounts(host);
 
