@@ -5,10 +5,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using Fdt.Communication;
 using Fdt.Communication.Hart;
+
+using static FdtFrame.Devices.DeviceFileText;
 
 namespace FdtFrame.Devices
 {
@@ -94,27 +95,7 @@ namespace FdtFrame.Devices
         public static HartDeviceSimulator Load(string path)
         {
             var device = new HartDeviceSimulator();
-            string[] lines = File.ReadAllLines(path);
-            for (int i = 0; i < lines.Length; i++)
-            {
-                string line = lines[i];
-                int hash = line.IndexOf('#');
-                string[] words = (hash >= 0 ? line.Substring(0, hash) : line).Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
-                {
-                    continue;
-                }
-
-                try
-                {
-                    device.ReadEntry(words);
-                }
-                catch (Exception e)
-                {
-                    throw new FormatException(string.Format(CultureInfo.InvariantCulture, "{0}({1}): {2} ({3})", path, i + 1, e.Message, line.Trim()), e);
-                }
-            }
-
+            DeviceFileText.Read(path, (line, words) => device.ReadEntry(words));
             return device;
         }
 
@@ -126,9 +107,9 @@ namespace FdtFrame.Devices
                     PollingAddress = Byte(w[1]);
                     break;
                 case "identity":
-                    Manufacturer = (ushort)Number(w[1]);
-                    DeviceType = (ushort)Number(w[2]);
-                    DeviceId = (uint)Number(w[3]);
+                    Manufacturer = (ushort)Integer(w[1]);
+                    DeviceType = (ushort)Integer(w[2]);
+                    DeviceId = (uint)Integer(w[3]);
                     HartRevision = Byte(w[4]);
                     DeviceRevision = Byte(w[5]);
                     Software = Byte(w[6]);
@@ -150,7 +131,7 @@ namespace FdtFrame.Devices
                     Damping = Float(w[4]);
                     break;
                 case "finalassembly":
-                    FinalAssembly = (uint)Number(w[1]);
+                    FinalAssembly = (uint)Integer(w[1]);
                     break;
                 case "status":
                     BaseStatus = Byte(w[1]);
@@ -185,21 +166,9 @@ namespace FdtFrame.Devices
             }
         }
 
-        private static long Number(string text)
-        {
-            return text.StartsWith("0x", StringComparison.OrdinalIgnoreCase)
-                ? long.Parse(text.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture)
-                : long.Parse(text, CultureInfo.InvariantCulture);
-        }
-
         private static byte Byte(string text)
         {
-            return checked((byte)Number(text));
-        }
-
-        private static float Float(string text)
-        {
-            return float.Parse(text, NumberStyles.Float, CultureInfo.InvariantCulture);
+            return checked((byte)Integer(text));
         }
 
         #endregion

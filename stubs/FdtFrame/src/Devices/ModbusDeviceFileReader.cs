@@ -2,9 +2,10 @@
 // (stubs/FdtFrame/devices/*.txt; each file documents the format in its header).
 using System;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Text;
+
+using static FdtFrame.Devices.DeviceFileText;
 
 namespace FdtFrame.Devices
 {
@@ -20,33 +21,9 @@ namespace FdtFrame.Devices
 
         internal static void Read(string path, ModbusDeviceSimulator device)
         {
-            var lines = File.ReadAllLines(path);
             ArchiveWindow events = null;
             ArchiveWindow measurements = null;
-            for (var i = 0; i < lines.Length; i++)
-            {
-                var line = lines[i];
-                var hash = line.IndexOf('#');
-                if (hash >= 0)
-                {
-                    line = line.Substring(0, hash);
-                }
-
-                var words = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
-                if (words.Length == 0)
-                {
-                    continue;
-                }
-
-                try
-                {
-                    ReadEntry(device, line, words, ref events, ref measurements);
-                }
-                catch (Exception e)
-                {
-                    throw new FormatException(string.Format(CultureInfo.InvariantCulture, "{0}({1}): {2} ({3})", path, i + 1, e.Message, lines[i].Trim()), e);
-                }
-            }
+            DeviceFileText.Read(path, (line, words) => ReadEntry(device, line, words, ref events, ref measurements));
 
             // The count registers always tell how many records the archive holds.
             foreach (var archive in device.Archives)
@@ -289,21 +266,6 @@ namespace FdtFrame.Devices
             }
 
             return (int)value;
-        }
-
-        private static long Integer(string word)
-        {
-            if (word.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
-            {
-                return long.Parse(word.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-            }
-
-            return long.Parse(word, NumberStyles.Integer, CultureInfo.InvariantCulture);
-        }
-
-        private static float Float(string word)
-        {
-            return float.Parse(word, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         #endregion
