@@ -143,6 +143,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
             ControlData.Add(new TextBoxControlViewModel(ParameterIds.AddressId, TextBoxType.ValueFormat1U));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.BaudRatesId));
             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.ParityId));
+            ControlData.Add(new TextBoxControlViewModel(ParameterIds.AuxilaryCoefficients1Id, TextBoxType.Float));
             
         }
 
