@@ -56,6 +56,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
         private bool isBlInformedAboutClosing = false;
         private readonly Timer _cyclicReadTimer;
         private readonly Timer _cyclicReadAlarmsTimer;
+        private bool _cyclicTimersDisposed;
         private bool _cyclicHistoricalReading;
         private bool _firstRefreshAfterInitial = true;
         private bool UserPreferencesInitialized;
@@ -546,7 +547,8 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
             // Re-armed with the 10 s chart interval, not the 1 s initial delay.
             lock (_cyclicReadAlarmsTimer)
             {
-                _cyclicReadAlarmsTimer.Change(_timerTick, -1);
+                if (!_cyclicTimersDisposed)
+                    _cyclicReadAlarmsTimer.Change(_timerTick, -1);
             }
         }
 
@@ -573,7 +575,8 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
             // this one.
             lock (_cyclicReadTimer)
             {
-                _cyclicReadTimer.Change(_timerTick, -1);
+                if (!_cyclicTimersDisposed)
+                    _cyclicReadTimer.Change(_timerTick, -1);
             }
 
         }
@@ -604,6 +607,15 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi
 
         public async void CloseGui(ManualDtmOperation operation, ProgressCallback progress)
         {
+            lock (_cyclicReadTimer)
+            {
+                _cyclicTimersDisposed = true;
+                _cyclicReadTimer.Dispose();
+            }
+            lock (_cyclicReadAlarmsTimer)
+            {
+                _cyclicReadAlarmsTimer.Dispose();
+            }
             var manualMessages = new FdtList<DtmRequestMessage>
             {
                 new ClosingGuiRequest(InvokeId)
