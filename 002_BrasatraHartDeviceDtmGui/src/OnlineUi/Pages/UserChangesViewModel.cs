@@ -78,11 +78,14 @@ namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
             }
 
             // The spinner stays visible until a GetUserLogsResponse is processed.
-            SpinningWheelVisibility = Visibility.Visible;
-            this.SendRequestMessages(new FdtList<DtmRequestMessage>
+            if (ParameterChangesControlVM != null)
             {
-                new GetUserLogsRequest(this.GetInvokeId()){CurrentNumberOfRecords = ParameterChangesControlVM.LogCollection.Count}
-            });
+                SpinningWheelVisibility = Visibility.Visible;
+                this.SendRequestMessages(new FdtList<DtmRequestMessage>
+                {
+                    new GetUserLogsRequest(this.GetInvokeId()){CurrentNumberOfRecords = ParameterChangesControlVM.LogCollection.Count}
+                });
+            }
 
             ExportCommand = new CommandHandler(ExportDataRequest);
         }
