@@ -74,6 +74,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                 // Next stays disabled until the response to the alarm command arrives and
                 // ExecutionResponseAction sets _canGoNext again.
                 this._canGoNext = false;
+                this.ResultValues[0].Result = false;
                 this._executeTestDone.RaiseCanExecuteChanged();
 
                 WriteToDacForSpecificAmountOfTime();
@@ -266,6 +267,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                         // If the device fails to answer command 1 after the alarm step, the result
                         // is forced to negative, whatever the alarm step set.
                         ResultValues[0].Result = false;
+                        this.slideResult.TextLine1Right.SetBinding(TextBlock.TextProperty, this.GenerateTranslationBindingSource(this.slideResult.TextLine1Right, this.slideResult, "Negative"));
                         break;
                     default:
                         this.WizardScenarios.WizardPopupViewModel.DeviceResponse = HartCommandExtensions.GetTranlatatedTextForResponseCode(cmd, code,
