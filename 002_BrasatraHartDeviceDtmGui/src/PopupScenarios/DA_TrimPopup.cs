@@ -96,9 +96,11 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
             {
                 cultureInfo = ((ICurrentCultureInfo)dtmVM).CurrentCulture;
                 WizardScenarios.WizardPopupViewModel.ReloadValuesAfterCultureChanged();
-                // Later parsing uses the new culture, so the loop value is cleared and must be
+                // Later parsing uses the new culture, so the entered values are cleared and must be
                 // entered again in that culture's number format.
                 LoopParamValue = "";
+                DacZeroParamValue = "";
+                DacGainParamValue = "";
             };
             {
                 #region slide1
