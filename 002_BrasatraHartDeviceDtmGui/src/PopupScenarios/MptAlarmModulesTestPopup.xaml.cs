@@ -114,6 +114,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
 
                 // Set single test as unfinished
                 this._canGoNext = false;
+                this.ResultValues[0].Result = false;
                 // Makes the Next button re-query CanGoNext so it greys out at once.
                 _executeTestDone.RaiseCanExecuteChanged();
 
