@@ -46,10 +46,12 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
             get { return _paramValue; }
             set
             {
-                // The setter depends on _executeCmd. ParamValue must not be assigned before that
-                // command is created in the constructor.
+                // The setter depends on _executeCmd and _setCurrentDone. ParamValue must not be
+                // assigned before those commands are created in the constructor.
                 SetProperty(ref _paramValue, value, nameof(ParamValue));
                 _executeCmd.RaiseCanExecuteChanged();
+                _canGoNext = false;
+                _setCurrentDone.RaiseCanExecuteChanged();
             }
         }
 
@@ -304,6 +306,8 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                         // This is parsed with the same culture that CanExecute validated against.
                         // A culture change clears ParamValue, so the typed reference text is never
                         // read under a different culture than it was checked with.
+                        if (!CanExecute(null))
+                            break;
                         var refVal = Convert.ToDouble(ParamValue, cultureInfo);
 
                             // The four readings are taken as floats at offsets 5, 10, 15 and 20 of
