@@ -147,13 +147,15 @@ namespace Brasatra.HartDevice.Dtm.Shared
 
         public static bool operator ==(Revision a, Revision b)
         {
-            // Both operands must be non-null, since CompareTo reads the fields of each.
+            // A null operand equals only another null; otherwise CompareTo decides.
+            if (ReferenceEquals(a, b)) { return true; }
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null)) { return false; }
             return a.CompareTo(b) == 0;
         }
 
         public static bool operator !=(Revision a, Revision b)
         {
-            return a.CompareTo(b) != 0;
+            return !(a == b);
         }
 
         public static bool operator <=(Revision a, Revision b)
