@@ -136,6 +136,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
 
                 if (addChangeDataFormatRequest == true)
                 {
+                    reqTest3 = new ModbusWriteMultipleRegistersRequest(0x154F, NewReorderedFrame);
                     FdtList<TransactionRequest> requests2 = new FdtList<TransactionRequest> {reqTest3, reqBasicId, reqRegularId , req};
                     addChangeDataFormatRequest = false;
                     result = DeviceModel.CommunicationProvider.BeginCommunicationRequest(requests2,
