@@ -66,6 +66,11 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
 
             // Establish connection to the device.
             Guid communicationReference = GetConnection(operation, cancellationToken);
+            if (communicationReference == Guid.Empty)
+            {
+                HardwareScanProgress(new ProgressInfo(100), progressCallback);
+                return;
+            }
 
             // Complete hardware scan.
             DeviceScanInfo deviceScanInfo = GetHardwareScanResult(operation, communicationReference, cancellationToken, protocolId, progressCallback);
@@ -73,13 +78,16 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             // Close connection to the device.
             CloseConnection(communicationReference);
 
-            // This is also reached after a failed connection or request, because those failures
-            // are caught and recorded on the operation rather than rethrown.
+            // This is also reached after a failed request, because that failure is caught and
+            // recorded on the operation rather than rethrown.
             HardwareScanProgress(new ProgressInfo(100), progressCallback);
 
             // After a failure the result is null and the exception has already been set on the
             // operation by HandleException.
-            operation.SetResult(deviceScanInfo);
+            if (deviceScanInfo != null)
+            {
+                operation.SetResult(deviceScanInfo);
+            }
         }
 
         #endregion
