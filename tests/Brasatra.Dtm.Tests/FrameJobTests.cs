@@ -175,6 +175,18 @@ namespace Brasatra.Dtm.Tests
             Assert.IsType<OfflineDataUpdateMessage>(host.Events.Events.Last());
         }
 
+        [Fact]
+        public void UploadThatCannotReadAValueSavesNothing()
+        {
+            string file = BusMappingTests.DeviceFile("pem-1000.txt", text => text.Replace("float 5305 32.0", ""));
+            FrameHost host = Host("PEM-1000", "1", file);
+            int saves = host.DeviceModel.OfflineDatasetSaveCount;
+
+            Assert.Throws<InvalidOperationException>(() => Upload(host));
+
+            Assert.Equal(saves, host.DeviceModel.OfflineDatasetSaveCount);
+        }
+
         [Theory]
         [InlineData("PEM-1000", "FlowFor20mA", "50", "register 5305")]
         [InlineData("PEM-1000", "PulseOutputEnabled", "True", "coil 1004")]

@@ -305,8 +305,8 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
                 }
 
                 // The coils are written synchronously and before the communication job starts. A
-                // coil write failure is passed to the operation through SetException rather than
-                // being thrown from here.
+                // coil write failure is thrown from here, so the job is not started and the catch
+                // below passes the failure to the operation.
                 WriteSingleCoilToDevice(transactionRequests, operation);
                 // The completion delegate finishes the operation when the job ends. Until then the
                 // operation stays open.
@@ -358,14 +358,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             IAsyncResult writeAsyncResult = transactionJob.BeginExecute(requests, delegate(IAsyncResult ar) { }, delegate(ProgressInfo progressInfo, object asyncState) { }, null);
             FdtList<TransactionResponse> responses = new FdtList<TransactionResponse>();
 
-            try
-            {
-                transactionJob.EndExecute(writeAsyncResult);
-            }
-            catch (Exception ex)
-            {
-                writeDataOperation.SetException(ex);
-            }
+            transactionJob.EndExecute(writeAsyncResult);
         }
 
         /// <summary>
@@ -489,10 +482,9 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
                         {
                             this.DeviceModel.DtmComponent.Logger.LogError(this, string.Format("Failed to synchronize OnlineDataset and OfflineDataset, parameter {0} in OnlineDataset is invalid or insecure.", sourceParameter.Id));
                             // Synchronization stops at the first invalid or insecure online
-                            // parameter. Parameters copied before it keep their new values and
-                            // later ones keep their old values. No exception is raised, so the
-                            // upload is still saved and completed.
-                            return;
+                            // parameter. An exception is raised, so the upload is neither saved
+                            // nor completed.
+                            throw new InvalidOperationException(string.Format("Failed to synchronize OnlineDataset and OfflineDataset, parameter {0} in OnlineDataset is invalid or insecure.", sourceParameter.Id));
                         }
 
                         (destParameter as IValueProperties).SetValue((sourceParameter as IValueProperties).GetValue());
