@@ -16,7 +16,12 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
 
         public ChartPage()
         {
-            CompositionTarget.Rendering += CompositionTargetRendering;
+            Loaded += (s, e) =>
+            {
+                CompositionTarget.Rendering -= CompositionTargetRendering;
+                CompositionTarget.Rendering += CompositionTargetRendering;
+            };
+            Unloaded += (s, e) => CompositionTarget.Rendering -= CompositionTargetRendering;
             stopwatch.Start();
             InitializeComponent();
         }
