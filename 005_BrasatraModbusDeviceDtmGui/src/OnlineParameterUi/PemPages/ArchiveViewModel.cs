@@ -91,6 +91,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     var deviceRevisionNumber = deviceRevision.Revision;
                     bool paramsNotAvailable = deviceRevisionNumber.IsLowerThan("v2.8.825");
+                    VisibilityParamsG1 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
+                    VisibilityParamsG2 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
 
                     isParamVersionDone = true;
                     // Runs once, after the revision is known: a single read from the device on top
@@ -311,6 +313,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // Two separate ifs, not else-if, so each response type is checked on its own.
                 if (dtmResponseMessage is GetEventArchiveResponse getArchiveResponse)
                 {
+                    EventsLoadingVisibility = Visibility.Hidden;
+                    EventsEnabled = true;
                     Window _window = new Window();
                     _window.Width = 1000;
                     var eventArchiveWindow = new EventArchiveWindow();
@@ -322,14 +326,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                     _window.Content = eventArchiveWindow;
                     _window.Title = TranslateToken(new SydaRio.DtmManager.Globalization.ResourceToken("", "EventArchiveWindow"));
                     _window.Show();
-
-                    // Comes after Show, so if building the window throws, the catch skips this
-                    // reset and the button stays disabled.
-                    EventsLoadingVisibility = Visibility.Hidden;
-                    EventsEnabled = true;
                 }
                 if(dtmResponseMessage is GetMeasurementArchiveResponse getMeasurementResponse)
                 {
+                    MeasurementLoadingVisibility = Visibility.Hidden;
+                    MeasurementEnabled = true;
                     Window _window = new Window(); 
                     _window.Width = 1000;
                     // ToArray wraps every item once, up front, before the window view model gets
@@ -342,9 +343,6 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                     _window.Content = measurementArchiveWindow;
                     _window.Title = TranslateToken(new SydaRio.DtmManager.Globalization.ResourceToken("", "MeasurementArchiveWindow"));
                     _window.Show();
-
-                    MeasurementLoadingVisibility = Visibility.Hidden;
-                    MeasurementEnabled = true;
                 }
             }
             catch(Exception ex)
