@@ -205,7 +205,14 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     if (ver.Revision != "v0.0")
                     {
-                        ver.Revision.IsLowerThan("v2.8.825");
+                        if (ver.Revision.IsLowerThan("v2.8.825"))
+                        {
+                            VisibilityParamsG1 = Visibility.Visible;
+                        }
+                        else
+                        {
+                            VisibilityParamsG2 = Visibility.Visible;
+                        }
 
                         isParamVersionDone = true;
                         // Rereads the controls once the revision is known.
