@@ -22,6 +22,12 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             // Rendering fires once per frame on the UI thread, so the handler throttles itself
             // with the stopwatch.
             CompositionTarget.Rendering += this.CompositionTargetRendering;
+            this.Loaded += (s, e) =>
+            {
+                CompositionTarget.Rendering -= this.CompositionTargetRendering;
+                CompositionTarget.Rendering += this.CompositionTargetRendering;
+            };
+            this.Unloaded += (s, e) => CompositionTarget.Rendering -= this.CompositionTargetRendering;
             stopwatch.Start();
             InitializeComponent();
         }
