@@ -50,6 +50,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             // PageControlLoaded.
             _cyclicReadTimer = new System.Threading.Timer(CyclicTimerTick);
             _pageLoaded = false;
+            ClearUserTotalizersCommand = new CommandHandler(ClearUserTotalizers, true);
+            ClearUserWorkTimeCommand = new CommandHandler(ClearUserWorkTime, true);
+            ClearDeviceErrorsCommand = new CommandHandler(ClearDeviceErrors, true);
+            SetDefaultParametersCommand = new CommandHandler(SetDefaultParameters, true);
+            SetFactoryParametersCommand = new CommandHandler(SetFactoryParameters, true);
         }
 
         protected override void CustomInitialize()
@@ -86,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
         private void AddAdditionalParams()
         {
             // Runs on each load until a usable revision is seen, then never again for this
-            // instance. Both groups stay collapsed.
+            // instance. Both groups stay collapsed until then.
             if (!isParamVersionDone)
             {
                 VisibilityParamsG1 = Visibility.Collapsed;
@@ -98,7 +103,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                     // retried on the next load.
                     if (deviceRevision.Revision != "v0.0")
                     {
-                        DeviceRevisionExtension.IsLowerThan(deviceRevision.Revision, "v2.8.825");
+                        bool paramsNotAvailable = DeviceRevisionExtension.IsLowerThan(deviceRevision.Revision, "v2.8.825");
+                        VisibilityParamsG1 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
+                        VisibilityParamsG2 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
                         isParamVersionDone = true;
                         RefreshControlData(DataSource.Cache);
                     }
