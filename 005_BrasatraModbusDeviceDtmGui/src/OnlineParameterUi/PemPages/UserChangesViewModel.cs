@@ -82,6 +82,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 }
             }
 
+            if (ParameterChangesControlVM == null)
+                return;
+
             SpinningWheelVisibility = Visibility.Visible;
             // The request carries the count of records already held. The response's NewRecords are
             // appended to that same collection in ProcessMessage.
