@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Brasatra.ModbusDevice.Dtm;
 using Brasatra.ModbusDevice.Dtm.Shared.DtmUiMessage;
+using Brasatra.ModbusDevice.Dtm.Shared.MeasureArchive;
 using Brasatra.MpcSpecific.Dtm.Model;
 using Brasatra.SharedLib.Dtm;
 using Brasatra.SharedLib.Dtm.DtmUiMessage;
@@ -223,6 +224,21 @@ namespace Brasatra.Dtm.Tests
             Assert.Equal(12, items.Length);
             Assert.Equal(13.1, items[7].AverageFlow, 3);
             Assert.Equal("05-17 13:45", items[11].TimeStamp.ToString());
+        }
+
+        [Fact]
+        public void MeasurementArchiveWithAnEmptySlotConvertsAsTheArchivePageShowsIt()
+        {
+            string file = BusMappingTests.DeviceFile("pem-1000.txt", text => text.Replace("measurement 5 ", "# "));
+            FrameHost host = Connected("PEM-1000", file);
+            ReadArchiveCounts(host);
+
+            var items = Send<GetMeasurementArchiveResponse>(host, new GetMeasurementArchiveRequest(InvokeId)).MeasurementArchiveItems;
+            MeasurementDataObject[] shown = items.Select(item => new MeasurementDataObject(item)).ToArray();
+
+            Assert.Equal(default(DateTime), shown[4].TimeStamp);
+            Assert.Equal(new DateTime(shown[10].TimeStamp.Year, 5, 17, 13, 30, 0), shown[10].TimeStamp);
+            Assert.True(shown[10].TimeStamp <= DateTime.Now);
         }
 
         [Fact]
