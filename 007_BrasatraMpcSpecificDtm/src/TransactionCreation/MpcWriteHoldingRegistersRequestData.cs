@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using SydaRio.DtmManager.Communication.Modbus;
 using SydaRio.DtmManager.Communication.Modbus.ParameterMapping;
 using SydaRio.DtmManager.Communication.Modbus.Utils;
 using SydaRio.DtmManager.Parameter.ParameterAccess;
@@ -158,8 +159,9 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionCreation
         /// <returns></returns>
         protected override bool ExceedMaximumRegistersQuantity(int totalRegistersQuantity)
         {
-            // Any block wider than 255 registers is treated as exceeding the maximum.
-            return totalRegistersQuantity > 255;
+            // Any block wider than the 123 registers of one multiple-registers write is treated as
+            // exceeding the maximum.
+            return totalRegistersQuantity > ModbusMappingConstants.WriteRegistersMaximumQuantity;
         }
 
         protected override bool IsOptimizationEnabled()
