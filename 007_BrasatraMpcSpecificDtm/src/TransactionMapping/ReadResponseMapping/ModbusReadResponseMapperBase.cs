@@ -2,6 +2,7 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.ReadResponseMapping
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
 
     using Brasatra.MpcSpecific.Dtm.Mappings;
     using Brasatra.MpcSpecific.Dtm.TransactionCreation;
@@ -192,9 +193,9 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.ReadResponseMapping
         {
             if (response is ModbusPrivateResponse && this is MpcReadCoefficientResponseMapper)
             {
-                // Indexes byte 0 without a length check, so an empty PrivateResponse throws here
-                // instead of being passed on.
-                if ((response as ModbusPrivateResponse).PrivateResponse[0] == 100)
+                // A missing or empty PrivateResponse is not claimed and is passed on.
+                var privateResponse = (response as ModbusPrivateResponse).PrivateResponse;
+                if (privateResponse != null && privateResponse.FirstOrDefault() == 100)
                 {
                     return true;
                 }
