@@ -291,7 +291,7 @@ namespace Brasatra.PemSpecific.Dtm
                 model.AddReferenceRule(ParameterIds.DosageFlagsId, BaseValueType.String, paramName, BaseValueType.String, UpdateStatusBits, arg: bitNo);
             }
 
-            model.AddEnumParameter(ParameterIds.DosageWorkModeId, ParameterIds.DosageWorkModeId.T(), ParametersEnumeration.DosageWorkModes, ParametersEnumeration.FilterModes[0], "".C());
+            model.AddEnumParameter(ParameterIds.DosageWorkModeId, ParameterIds.DosageWorkModeId.T(), ParametersEnumeration.DosageWorkModes, ParametersEnumeration.DosageWorkModes[0], "".C());
             model.AddEnumParameter(ParameterIds.DosageControlModeId, ParameterIds.DosageControlModeId.T(), ParametersEnumeration.DosageControlModes, ParametersEnumeration.DosageControlModes[0], "".C());
             model.AddFloatParameter(ParameterIds.V1Id, ParameterIds.V1Id.T(), 0, "m3".C());
             model.AddFloatParameter(ParameterIds.V2Id, ParameterIds.V2Id.T(), 0, "m3".C());
