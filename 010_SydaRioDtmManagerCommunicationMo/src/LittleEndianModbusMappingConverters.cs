@@ -330,13 +330,15 @@ namespace SydaRio.DtmManager.Communication.Modbus
             // Unicode is sent in big endian as per MODBUS spec, we use ASCII according to library implementation.
             byte[] bufferOfElement = ExtractParameterData(rawData, bitPosition, bitLength);
 
-            // Only whole byte pairs are copied, so an odd trailing byte stays 0 and ends the
-            // string.
+            // Bytes are copied in pairs; an odd trailing byte is copied on its own.
             byte[] asciiBytes = new byte[bufferOfElement.Length];
-            for (int i = 0; i + 1 < bufferOfElement.Length; i = i + 2)
+            for (int i = 0; i < bufferOfElement.Length; i = i + 2)
             {
                 asciiBytes[i] = bufferOfElement[i];
-                asciiBytes[i + 1] = bufferOfElement[i + 1];
+                if (i + 1 < bufferOfElement.Length)
+                {
+                    asciiBytes[i + 1] = bufferOfElement[i + 1];
+                }
             }
 
             string result = Encoding.ASCII.GetString(asciiBytes);
