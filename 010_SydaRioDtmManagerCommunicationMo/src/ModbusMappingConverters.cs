@@ -75,9 +75,9 @@ namespace SydaRio.DtmManager.Communication.Modbus
                 valueInByte[0] = 0x00;
             }
 
-            // Note that bitLength / 8 is added to the bit offset itself, so the byte count is not
-            // derived the same way as in GetBufferSize.
-            int bufferLength = bitPosition + bitLength / 8;
+            // The byte count covers every bit from bit 0 up to the end of the value, rounded up
+            // to whole bytes.
+            int bufferLength = (bitPosition + bitLength) / 8;
             if ((bitPosition + bitLength) % 8 > 0)
             {
                 bufferLength++;
