@@ -69,9 +69,9 @@ namespace SydaRio.DtmManager.Communication
             this.HardwareScanProgress(new ProgressInfo(0), progressCallback);
 
             // On failure this returns Guid.Empty and the operation already holds the exception,
-            // yet the scan still goes on and later calls SetResult.
+            // so the scan is skipped and no result is set.
             Guid communicationReference = this.GetConnection(operation, cancellationToken);
-            DeviceScanInfo deviceScanInfo = 
+            DeviceScanInfo deviceScanInfo = communicationReference == Guid.Empty ? null :
                 this.GetHardwareScanResult(operation, communicationReference, cancellationToken, protocolId, progressCallback);
 
             // Closing here is the normal path; the error paths close through HandleException, and
@@ -80,8 +80,11 @@ namespace SydaRio.DtmManager.Communication
 
             this.HardwareScanProgress(new ProgressInfo(100), progressCallback);
 
-            // Provide the scan result.
-            operation.SetResult(deviceScanInfo);
+            // Provide the scan result; on errors the operation already holds the exception.
+            if (deviceScanInfo != null)
+            {
+                operation.SetResult(deviceScanInfo);
+            }
         }
         #endregion
 
@@ -135,8 +138,7 @@ namespace SydaRio.DtmManager.Communication
             Guid protocolId,
             ProgressCallback progressCallback)
         {
-            // Stays null if the request or the mapping throws, so the caller's SetResult receives
-            // null.
+            // Stays null if the request or the mapping throws, so the caller sets no result.
             DeviceScanInfo deviceScanInfo = null;
 
             try
