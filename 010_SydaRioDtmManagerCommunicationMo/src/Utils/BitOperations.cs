@@ -148,11 +148,11 @@ namespace SydaRio.DtmManager.Communication.Modbus.Utils
                     String.Format(CultureInfo.InvariantCulture, "Invalid bits value, it should be within 0~8."), "bits");
             }
 
-            // Carry starts at 0, so zeros fill the top of the last byte. The loop runs from byte 0
-            // upward, so each byte takes the low bits of the byte before it as its high bits. This
+            // Carry starts at 0, so zeros fill the top of the last byte. The loop runs from the last
+            // byte downward, so each byte takes the low bits of the byte after it as its high bits. This
             // is a shift toward bit 0 of byte 0 within a little-endian layout.
             byte savedBit = 0;
-            for (int i = 0; i < buffer.Length; i ++)
+            for (int i = buffer.Length - 1; i >= 0; i --)
             {
                 byte data = buffer[i];
 
@@ -231,9 +231,9 @@ namespace SydaRio.DtmManager.Communication.Modbus.Utils
 
             if (parameterData.Length == 3) // length is odd-word
             {
-                // The sign is taken from parameterData[0], the low byte, not from the top byte
-                // [2]. For example, {0x80, 0x00, 0x00} gives 0xFF000080, which is negative.
-                byte highByte = (parameterData[0] & 0x80) == 0x80 ? (byte)0xFF : (byte)0x00;
+                // The sign is taken from parameterData[2], the top byte. For example,
+                // {0x00, 0x00, 0x80} gives 0xFF800000, which is negative.
+                byte highByte = (parameterData[2] & 0x80) == 0x80 ? (byte)0xFF : (byte)0x00;
                 byte[] tempData = { parameterData[0], parameterData[1], parameterData[2], highByte };
 
                 return BitConverter.ToInt32(tempData, 0);
