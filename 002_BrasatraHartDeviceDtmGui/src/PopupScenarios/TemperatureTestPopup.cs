@@ -34,7 +34,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         /// Every edit re-evaluates whether Set may run, so the button follows FloatValidation as
         /// the user types.
         /// </summary>
-        public string ParamValue { get { return _paramValue; } set { SetProperty(ref _paramValue, value); _executeCmd.RaiseCanExecuteChanged(); } }
+        public string ParamValue { get { return _paramValue; } set { SetProperty(ref _paramValue, value); _executeCmd.RaiseCanExecuteChanged(); _canGoNext = false; _setCurrentDone.RaiseCanExecuteChanged(); } }
 
         private StandardWriteParamPopup slideRead1Value;
         private ResultTablePopup slideResult;
@@ -265,8 +265,10 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                 switch (cmd)
                 {
                     case 3:
-                        // ParamValue has already passed FloatValidation with the same culture, or
-                        // the Set button that sends command 3 would not have been enabled.
+                        // The reference may have been changed while command 3 was pending, so it
+                        // is validated again with the same culture before it is parsed.
+                        if (!CanExecute(null))
+                            break;
                         double test = Convert.ToDouble(ParamValue, cultureInfo);
                         // Command 3's response holds the three readings as 4-byte floats at
                         // offsets 10, 15 and 20. Reading from a shorter buffer would not yield
