@@ -107,7 +107,9 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.WriteResponseMapping
         {
             if (response is ModbusPrivateResponse && this is WriteCoefficientResponseMapper)
             {
-                if (((ModbusPrivateResponse)response).PrivateResponse[0] == 101)
+                // A missing or empty PrivateResponse is not claimed and is passed on.
+                var privateResponse = ((ModbusPrivateResponse)response).PrivateResponse;
+                if (privateResponse != null && privateResponse.Length > 0 && privateResponse[0] == 101)
                 {
                     return true;
                 }
