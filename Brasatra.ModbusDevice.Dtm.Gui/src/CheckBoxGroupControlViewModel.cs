@@ -91,7 +91,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
 
 		public string GroupName { get; set; }
 
-#if false // The methods are built from CheckBoxGroupControlViewModel.2.cs (the same code).
+#if false // The methods are built from CheckBoxGroupControlViewModel.Methods.cs (the same code).
 		public override SydaRio.DtmManager.DtmUiMessages.ParameterUiInfo GetParameterValue()
 		{
 			ParameterUiInfo parameterUiInfo = new ParameterUiInfo();
