@@ -45,7 +45,7 @@ namespace Brasatra.HartUniversal.Dtm
         }
 
         /// <summary>
-        /// Gets the electronics code of the active device type (001 DeviceCasing), e.g. "Mpc5".
+        /// Gets the electronics code of the active device type (Brasatra.HartDevice.Dtm.Configuration DeviceCasing), e.g. "Mpc5".
         /// </summary>
         public string ElectronicType
         {

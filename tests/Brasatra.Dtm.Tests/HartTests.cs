@@ -24,8 +24,8 @@ using MptIds = Brasatra.MptSpecific.Dtm.ParameterIds;
 namespace Brasatra.Dtm.Tests
 {
     /// <summary>
-    /// The HART DTM (issue 8, H1 and H3-H7): created for a HART device type by the frame stand-in with the HART device
-    /// stand-in behind it; each UI request is built as the 002 popup or page builds it and sent through the user
+    /// The HART DTM (shared/JOBS.md H1 and H3-H7): created for a HART device type by the frame stand-in with the HART device
+    /// stand-in behind it; each UI request is built as the Brasatra.HartDevice.Dtm.Gui popup or page builds it and sent through the user
     /// interface connector of the online UI function.
     /// </summary>
     public class HartTests

@@ -22,7 +22,7 @@ using Create = Brasatra.MpcSpecific.Dtm.Commands.Create;
 namespace Brasatra.Dtm.Tests
 {
     /// <summary>
-    /// The DTM side of the Modbus GUI (shared/JOBS.md U1-U14): each request is built as the 005 view model builds it and sent
+    /// The DTM side of the Modbus GUI (shared/JOBS.md U1-U14): each request is built as the Brasatra.ModbusDevice.Dtm.Gui view model builds it and sent
     /// through the user interface connector of a DTM created for a PEM or MPC device type, with the Modbus device stand-in behind it.
     /// </summary>
     public class UiMessageTests

@@ -29,7 +29,7 @@ namespace Brasatra.HartUniversal.Dtm.ParameterExposure
         #region methods
 
         /// <summary>
-        /// Creates the supported message types: every UI message of 003 and 009.
+        /// Creates the supported message types: every UI message of Brasatra.HartDevice.Dtm.Shared and Brasatra.SharedLib.Dtm.
         /// </summary>
         protected override List<Type> GetKnownMessageTypes()
         {

@@ -43,7 +43,7 @@ namespace FdtFrame.Devices
         private const byte RemoveWriteProtectionAction = 0xFE;
         private const byte HotResetAction = 0xFF;
 
-        // MPC holding registers used by the zeroing action (007 MpcMapping: Pv, Sensor2Pressure, UserPressureShift).
+        // MPC holding registers used by the zeroing action (Brasatra.MpcSpecific.Dtm MpcMapping: Pv, Sensor2Pressure, UserPressureShift).
         private const int PvRegister = 0x0002;
         private const int PressureRegister = 0x0004;
         private const int ZeroShiftRegister = 0x000C;
