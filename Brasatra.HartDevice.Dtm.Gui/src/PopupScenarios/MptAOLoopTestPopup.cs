@@ -361,17 +361,17 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         private void AddSetFloatRequest(FdtList<DtmRequestMessage> list, string Value, byte cmd)
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
-            var request = new byte[4];
+            var buffer = new byte[4];
             // Reroutes Close before the write is queued, so an exit right after this point still
             // resets the current.
-            Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), request, 0);
+            Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), buffer, 0);
             IsDirtyChangeCloseBtn();
             list.Add(new ExecuteCommandRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId())
             {
                 PopupTitleToken = WizardScenarios.WizardPopupViewModel.PopupTitleToken,
                 CommandId = cmd,
                 DisplayAlarm = false,
-                CommunicationData = request,
+                CommunicationData = buffer,
                 NewValue = Value,                
             });
 

@@ -213,17 +213,17 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         private void AddSetFloatRequest(FdtList<DtmRequestMessage> list, string Value, byte cmd)
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
-            byte[] readBuffer = new byte[4];
+            byte[] buffer = new byte[4];
             // The entered value is parsed with the current culture and packed into the 4-byte
             // float sent as the command's data.
-            Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), readBuffer, 0);
+            Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), buffer, 0);
             IsDirtyChangeCloseBtn();
             list.Add(new ExecuteCommandRequest(WizardScenarios.WizardPopupViewModel.GetCustomPageInvokeId())
             {
                 CommandId = cmd,
                 PopupTitleToken = WizardScenarios.WizardPopupViewModel.PopupTitleToken,
                 DisplayAlarm = false,
-                CommunicationData = readBuffer,
+                CommunicationData = buffer,
                 NewValue = Value
             });
         }
@@ -269,7 +269,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                         // is validated again with the same culture before it is parsed.
                         if (!CanExecute(null))
                             break;
-                        double test = Convert.ToDouble(ParamValue, cultureInfo);
+                        double refVal = Convert.ToDouble(ParamValue, cultureInfo);
                         // Command 3's response holds the three readings as 4-byte floats at
                         // offsets 10, 15 and 20. Reading from a shorter buffer would not yield
                         // these values.
@@ -285,9 +285,9 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                         // The deviation is rounded to three decimals before the strict comparison.
                         // With a reference of 25 and a reading of 29.9996, the deviation 4.9996
                         // rounds to 5.000 and fails, because exactly 5 does not pass.
-                        ResultValues[0].Result = Math.Round(Math.Abs(test - ResultValues[0].RightDouble), 3) < Tolerance;
-                        ResultValues[1].Result = Math.Round(Math.Abs(test - ResultValues[1].RightDouble), 3) < Tolerance;
-                        ResultValues[2].Result = Math.Round(Math.Abs(test - ResultValues[2].RightDouble), 3) < Tolerance;
+                        ResultValues[0].Result = Math.Round(Math.Abs(refVal - ResultValues[0].RightDouble), 3) < Tolerance;
+                        ResultValues[1].Result = Math.Round(Math.Abs(refVal - ResultValues[1].RightDouble), 3) < Tolerance;
+                        ResultValues[2].Result = Math.Round(Math.Abs(refVal - ResultValues[2].RightDouble), 3) < Tolerance;
 
                         _canGoNext = true;
                         _setCurrentDone.RaiseCanExecuteChanged();
