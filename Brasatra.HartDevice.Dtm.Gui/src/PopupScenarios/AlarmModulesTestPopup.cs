@@ -312,10 +312,9 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         {
 
             byte[] arr112 = new byte[] { 0x00, 0xff, 0x00, 0xff, 0x00, 0x00 };
-            var revV22 = Constants.Revision22;
             // Revision 22 is tested first with an at-least comparison, then 21 by equality. Any
             // other revision, including ones below 21, falls through to command 252.
-            if (revision.EquelOrHiger(revV22))
+            if (revision.EquelOrHiger(Constants.Revision22))
             {
                 this.HartCommand = 201;
                 CommandData = arr112;
@@ -334,8 +333,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                 HartCommand = 252;
                 ushort value = 0xFFFF;
                 // Both bytes of 0xFFFF are 0xFF, so swapping the bytes leaves FF FF.
-                byte[] testCommand2Response = Conversion.SwapBytes(BitConverter.GetBytes(value));
-                CommandData = testCommand2Response;
+                CommandData = Conversion.SwapBytes(BitConverter.GetBytes(value));
                 this.Step1DescToken = title + "_Description";
             }
         }
