@@ -398,7 +398,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         private void AddSetFloatRequest(FdtList<DtmRequestMessage> list, string Value, byte cmd)
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
-            var dataBuffer = new byte[4];
+            var dataBuffer = new byte[Conversion.SizeFloat];
             // Convert.ToSingle throws FormatException on text it cannot parse in cultureInfo. For
             // example, "20" gives 20.0, and under a comma-decimal culture "4,5" gives 4.5.
             Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), dataBuffer, 0);

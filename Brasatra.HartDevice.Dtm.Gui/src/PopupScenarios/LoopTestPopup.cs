@@ -207,7 +207,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
 
             // The command payload is four bytes holding the float, written from offset 0. For
             // example, "12.5" under a culture with a dot decimal separator becomes 12.5f.
-            byte[] executeCommnadData = new byte[4];
+            byte[] executeCommnadData = new byte[Conversion.SizeFloat];
             Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), executeCommnadData, 0);
 
             IsDirtyChangeCloseBtn();

@@ -361,7 +361,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         private void AddSetFloatRequest(FdtList<DtmRequestMessage> list, string Value, byte cmd)
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
-            var buffer = new byte[4];
+            var buffer = new byte[Conversion.SizeFloat];
             // Reroutes Close before the write is queued, so an exit right after this point still
             // resets the current.
             Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), buffer, 0);

@@ -248,7 +248,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
 
-            var buffer = new byte[4];
+            var buffer = new byte[Conversion.SizeFloat];
             Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), buffer, 0);
             // After the first write, the window's close button runs Execute. Closing the wizard at
             // any later point still clears the fixed current and restores the backup.

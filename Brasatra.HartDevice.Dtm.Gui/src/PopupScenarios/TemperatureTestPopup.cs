@@ -213,7 +213,7 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
         private void AddSetFloatRequest(FdtList<DtmRequestMessage> list, string Value, byte cmd)
         {
             WizardScenarios.WizardPopupViewModel.InProgress = Visibility.Visible;
-            byte[] buffer = new byte[4];
+            byte[] buffer = new byte[Conversion.SizeFloat];
             // The entered value is parsed with the current culture and packed into the 4-byte
             // float sent as the command's data.
             Conversion.SetFloat(Convert.ToSingle(Value, cultureInfo), buffer, 0);
