@@ -337,10 +337,10 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             {
                 // The revision is built from offline values only when no revision is known yet.
                 // Once set, it is reused for every later download.
-                FloatOfflineParameter zeroPointError = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.SoftwareVersionId) as FloatOfflineParameter;
-                FloatOfflineParameter sensorUpperLimitParameter = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.HardwareVersionId) as FloatOfflineParameter;
-                IntOfflineParameter alarmModeParameter = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.SoftwareRevisionId) as IntOfflineParameter;
-                ((DeviceModel)this.DeviceModel).DeviceRevision = new DeviceRevision(sensorUpperLimitParameter.Value, zeroPointError.Value, alarmModeParameter.Value, "");
+                FloatOfflineParameter softwareVersionParameter = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.SoftwareVersionId) as FloatOfflineParameter;
+                FloatOfflineParameter hardwareVersionParameter = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.HardwareVersionId) as FloatOfflineParameter;
+                IntOfflineParameter softwareRevisionParameter = offlineParameters.AllParameters.FirstOrDefault(p => p.Id == ParameterIds.SoftwareRevisionId) as IntOfflineParameter;
+                ((DeviceModel)this.DeviceModel).DeviceRevision = new DeviceRevision(hardwareVersionParameter.Value, softwareVersionParameter.Value, softwareRevisionParameter.Value, "");
             }
         }
 

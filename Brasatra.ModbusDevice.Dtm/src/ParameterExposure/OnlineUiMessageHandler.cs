@@ -184,7 +184,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
                 // reordered by byteorder, so block 2 selects record 17. The startIndex argument is
                 // not used here; blocks always count from record 1.
                 ushort[] startIdx = DataTypeConverter.ConvertByteArrayToUshortArray(BitConverter.GetBytes(i * 8 + 1).Reorder(byteorder));
-                byte[] sasd = SydaRio.DtmManager.Communication.Modbus.Utils.DataTypeConverter.ConvertUshortArrayToByteArray(startIdx);
+                byte[] bytes = SydaRio.DtmManager.Communication.Modbus.Utils.DataTypeConverter.ConvertUshortArrayToByteArray(startIdx);
                 // Each block is a write of the start index to register 8999 followed by a read of
                 // 32 registers from 9001; the pair order matters because the read returns the
                 // block chosen by the preceding write.
