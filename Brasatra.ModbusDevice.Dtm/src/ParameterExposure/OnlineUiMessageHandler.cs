@@ -228,9 +228,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
                     // record numbering depends on it.
                     downloadedItems += 8;
 
-                    var tsttt = items.ToArray();
-
-                    archiveItemList.AddRange(tsttt);
+                    archiveItemList.AddRange(items.ToArray());
 
                 }
             }
@@ -298,9 +296,7 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
                     var items = ParseItemsFromBuffer(bytearr, 8, downloadedItems);
                     downloadedItems += 8;
 
-                    var tsttt = items.ToArray();
-
-                    archiveItemList.AddRange(tsttt);
+                    archiveItemList.AddRange(items.ToArray());
 
                 }
             }
@@ -367,9 +363,8 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             var job = new TransactionJob(_deviceModel.CommunicationProvider, _deviceModel.DtmComponent, DtmOperationExecutionType.Synchronous);
             // set the id to the transaction request
             req.ModbusTransactionRequest.Id = req.Id;
-            var job2 = job;
             FdtList<TransactionRequest> requests = new FdtList<TransactionRequest> { req.ModbusTransactionRequest };
-            var ar = job2.BeginExecute(requests, ar2 => {}, (progressInfo, asyncState) => {}, null);
+            var ar = job.BeginExecute(requests, ar2 => {}, (progressInfo, asyncState) => {}, null);
 
             FdtList<TransactionResponse> responses = new FdtList<TransactionResponse>();
             // Transaction errors are swallowed; with no responses nothing is logged and an empty
@@ -411,9 +406,8 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             string address = DeviceModel.NetworkData.GetAddressInfo(DeviceModel.NetworkData.ActiveProtocols[0].ProtocolId).DeviceAddresses[0].Address;
             req.ModbusTransactionRequest = (ModbusTransactionRequest)MpcSpecific.Dtm.Commands.Create.BuildModbusReqestByAction(Convert.ToByte(address), req.ModbusAction);
                        
-            var job2 = job;
             FdtList<TransactionRequest> requests = new FdtList<TransactionRequest> { req.ModbusTransactionRequest };
-            var ar = job2.BeginExecute(requests, ar2 => { }, (progressInfo, asyncState) => { }, null);
+            var ar = job.BeginExecute(requests, ar2 => { }, (progressInfo, asyncState) => { }, null);
 
             FdtList<TransactionResponse> responses = new FdtList<TransactionResponse>();
             try
