@@ -10,12 +10,12 @@ namespace Brasatra.ModbusDevice.Dtm.Shared
         /// </summary>
         public static bool IsHigherOrEqual(this string thisRevision, string otherRevision)
         {
-            var right = thisRevision.GetRevisionParts();
-            var left = otherRevision.GetRevisionParts();
+            var thisParts = thisRevision.GetRevisionParts();
+            var otherParts = otherRevision.GetRevisionParts();
             for (int i = 0; i < 3; i++)
             {
-                if (right[i] > left[i]) { return true; }
-                if (right[i] < left[i]) { return false; }
+                if (thisParts[i] > otherParts[i]) { return true; }
+                if (thisParts[i] < otherParts[i]) { return false; }
             }
             return true;
         }
