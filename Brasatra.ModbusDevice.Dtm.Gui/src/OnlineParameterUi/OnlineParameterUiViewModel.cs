@@ -220,9 +220,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
             string logo = DeviceName.Replace('/', '-');
             var uri = new Uri(string.Format("pack://application:,,,/" + "Brasatra.ModbusDevice.Dtm.Gui" + ";" +
                                     "component" + "/" + "Images/{0}.png", logo));
-            var cache = new ImageSourceConverter();
+            var converter = new ImageSourceConverter();
             // If this check fails, DeviceLogo keeps its default image.
-            if (cache.IsValid(uri))
+            if (converter.IsValid(uri))
             {
                 DeviceLogo = string.Format("../Images/{0}.png", logo);
             }

@@ -19,13 +19,13 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.PopupScenarios
         {
             Title = "SetFactoryParameters";
             WizardScenarios = wizardScenarios;
-            var wizard1 =
+            var slide1Content =
 
                 new StandardPopup();
-            wizard1.TextLine1.SetBinding(TextBlock.TextProperty,
-                GenerateTranslationBindingSource(wizard1.TextLine1, wizard1, Title + "_Slide1_Line1"));
+            slide1Content.TextLine1.SetBinding(TextBlock.TextProperty,
+                GenerateTranslationBindingSource(slide1Content.TextLine1, slide1Content, Title + "_Slide1_Line1"));
             // With a single slide, Previous stays hidden and disabled, and Next sends the request.
-            Slides.Add(new WizardSlide { Slide = wizard1, NextBtnVisible = Visibility.Visible, NextBtnEnabled = true, NextBtnContent = "Execute", PreviousBtnVisible = Visibility.Hidden, PreviousBtnEnabled = false, NextBtn = new CommandHandler<object>(Execute), PreviousBtn = new CommandHandler(wizardScenarios.GoToPrevious, true) });
+            Slides.Add(new WizardSlide { Slide = slide1Content, NextBtnVisible = Visibility.Visible, NextBtnEnabled = true, NextBtnContent = "Execute", PreviousBtnVisible = Visibility.Hidden, PreviousBtnEnabled = false, NextBtn = new CommandHandler<object>(Execute), PreviousBtn = new CommandHandler(wizardScenarios.GoToPrevious, true) });
            
         }
 

@@ -75,14 +75,14 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                 // The page must be hosted by an OnlineParameterUiViewModel. With any other host
                 // the cast yields null and this line throws.
-                DeviceRevision v = (DtmUiViewModel as OnlineParameterUiViewModel).DeviceRevision;
-                if (v != null)
+                DeviceRevision deviceRevision = (DtmUiViewModel as OnlineParameterUiViewModel).DeviceRevision;
+                if (deviceRevision != null)
                 {
-                    if (v.Revision != "v0.0")
+                    if (deviceRevision.Revision != "v0.0")
                     {
                         // Exactly one pipe control is added. The other property stays null and its
                         // group stays collapsed.
-                        if (VersionDifferences.IsParameterAvailable(v, ParameterIds.FiPipeOldId))
+                        if (VersionDifferences.IsParameterAvailable(deviceRevision, ParameterIds.FiPipeOldId))
                         {
                             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.FiPipeOldId));
                             FiPipeOld = GetControlById<ComboBoxControlViewModel>(ParameterIds.FiPipeOldId);

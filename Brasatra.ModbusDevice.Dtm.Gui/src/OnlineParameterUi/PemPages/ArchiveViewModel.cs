@@ -227,11 +227,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             EventsLoadingVisibility = Visibility.Visible;
             EventsEnabled = false;
             var requestMessages = new FdtList<DtmRequestMessage>();
-            var executeFunctionRequest = new GetEventArchiveRequest(GetInvokeId());
+            var getEventArchiveRequest = new GetEventArchiveRequest(GetInvokeId());
 
 
 
-            requestMessages.Add(executeFunctionRequest);
+            requestMessages.Add(getEventArchiveRequest);
 
             SendCancellableRequestMessages(requestMessages);
         }
@@ -244,11 +244,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             MeasurementEnabled = false;
 
             var requestMessages = new FdtList<DtmRequestMessage>();
-            var executeFunctionRequest = new GetMeasurementArchiveRequest(GetInvokeId());
+            var getMeasurementArchiveRequest = new GetMeasurementArchiveRequest(GetInvokeId());
 
 
 
-            requestMessages.Add(executeFunctionRequest);
+            requestMessages.Add(getMeasurementArchiveRequest);
 
             SendCancellableRequestMessages(requestMessages);
         }

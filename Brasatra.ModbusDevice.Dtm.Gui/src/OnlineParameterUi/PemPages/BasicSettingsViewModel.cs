@@ -70,15 +70,15 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
                 // The page must be hosted by an OnlineParameterUiViewModel. With any other host
                 // the cast yields null and this line throws.
-                DeviceRevision v = (DtmUiViewModel as OnlineParameterUiViewModel).DeviceRevision;
-                if (v != null)
+                DeviceRevision deviceRevision = (DtmUiViewModel as OnlineParameterUiViewModel).DeviceRevision;
+                if (deviceRevision != null)
                 {
-                    if (v.Revision != "v0.0")
+                    if (deviceRevision.Revision != "v0.0")
                     {
                         // If the revision lacks the language parameter, DeviceLanguage stays null
                         // and VisibilityParamsV2 stays collapsed, yet the check still counts as
                         // done.
-                        if (VersionDifferences.IsParameterAvailable(v, ParameterIds.DeviceLanguageId))
+                        if (VersionDifferences.IsParameterAvailable(deviceRevision, ParameterIds.DeviceLanguageId))
                         {
                             ControlData.Add(new ComboBoxControlViewModel(ParameterIds.DeviceLanguageId));
                             DeviceLanguage = GetControlById<ComboBoxControlViewModel>(ParameterIds.DeviceLanguageId);

@@ -160,7 +160,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 // The cyclic read covers only parameter controls whose Refreshing is set. The
                 // response handler then schedules the next tick.
-                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, message => message is ParameterControlViewModel && ((ParameterControlViewModel)message).Refreshing, CyclicReadMessageHandler);
+                RefreshControlData(DataSource.Device, CancellableUiRequest.Cancellable, model => model is ParameterControlViewModel && ((ParameterControlViewModel)model).Refreshing, CyclicReadMessageHandler);
             }
             catch
             {

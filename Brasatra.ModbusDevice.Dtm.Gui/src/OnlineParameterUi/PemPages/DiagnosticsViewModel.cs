@@ -555,11 +555,11 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             }
 
             //Execute the button action with the current mode
-            FdtList<DtmRequestMessage> dtmOfflineDataUpdateMessages = new FdtList<DtmRequestMessage>
+            FdtList<DtmRequestMessage> requestMessages = new FdtList<DtmRequestMessage>
                 {
                     new ExecuteFunctionRequest(GetInvokeId(), enumname) {ModbusTransactionRequest = new ModbusWriteSingleCoilRequest(address, value), DisplayLog = displayRequestLog}
                 };
-            SendCancellableRequestMessages(dtmOfflineDataUpdateMessages);
+            SendCancellableRequestMessages(requestMessages);
         }
         #endregion
 
