@@ -49,7 +49,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui
 		/// <param name="groupName">The group name.</param>
 		/// <param name="flags">Enum type.</param>
 		public CheckBoxGroupControlViewModel(string id, string groupName, Type flags)
-			: this(id, groupName, unchecked((IResourceProvider)null), flags)
+			: this(id, groupName, null, flags)
 		{
 		}
 

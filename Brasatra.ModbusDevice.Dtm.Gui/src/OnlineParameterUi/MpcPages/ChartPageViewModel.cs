@@ -163,8 +163,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.MpcPages
                 // is logged and then falls through to base.ProcessMessage.
                 if (dtmResponseMessage is GetChartDataResponse)
                 {
-                    GetChartDataResponse response = dtmResponseMessage as GetChartDataResponse;
-                    HanleGetChartDataResponse(response);
+                    HanleGetChartDataResponse(dtmResponseMessage as GetChartDataResponse);
                     return;
                 }
             }

@@ -184,8 +184,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
             {
                 if (dtmResponseMessage is GetChartDataResponse)
                 {
-                    GetChartDataResponse getParamDataResponse = dtmResponseMessage as GetChartDataResponse;
-                    HanleGetChartDataResponse(getParamDataResponse);
+                    HanleGetChartDataResponse(dtmResponseMessage as GetChartDataResponse);
                     return;
                 }
             }
