@@ -10,7 +10,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OfflineParameterUi
     /// Embedded offline UI function. The view model is built in the constructor, so it exists
     /// before the host calls Initialize or asks for the operation mode.
     /// </summary>
-    [DtmUserInterfaceFunction(5)]
+    [DtmUserInterfaceFunction(Shared.Constants.OfflineParameterUiFunctionId)]
     [DtmUserInterfaceFunctionControl(UiControlType.Embedded)]
     public class OfflineParameterUiFunction : UiFunctionBase
     {

@@ -27,7 +27,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
     /// Registers this class as user interface function 6, shown as an MDI child in the frame
     /// application.
     /// </summary>
-    [DtmUserInterfaceFunction(6)]
+    [DtmUserInterfaceFunction(Shared.Constants.OnlineParameterUiFunctionId)]
     [DtmUserInterfaceFunctionControl(UiControlType.MDI)]
     public class OnlineParameterUiFunction : UiFunctionBase
     {

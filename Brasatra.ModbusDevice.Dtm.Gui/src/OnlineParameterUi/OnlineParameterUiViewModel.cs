@@ -567,7 +567,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi
             // the timer itself.
             lock (_cyclicReadTimer)
             {
-                _cyclicReadTimer.Change(_timerTick, -1);
+                _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
             }
         }
 

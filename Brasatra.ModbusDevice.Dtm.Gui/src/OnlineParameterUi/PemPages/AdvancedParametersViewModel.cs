@@ -58,7 +58,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 _pageLoaded = true;
                 // A period of -1 makes this a single tick. The next tick is armed only after the
                 // read's response is handled, so cyclic reads never overlap.
-                _cyclicReadTimer.Change(_timerTick, -1);
+                _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
             }
 
             AddAdditionalParams();
@@ -183,7 +183,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // device stretches the cycle instead of queuing reads.
                 if (_pageLoaded)
                 {
-                    _cyclicReadTimer.Change(_timerTick, -1);
+                    _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
                 }
             }
         }

@@ -62,7 +62,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 _pageLoaded = true;
                 // One-shot: a period of -1 fires once after 1000 ms. CyclicReadMessageHandler arms
                 // each later tick.
-                _cyclicReadTimer.Change(_timerTick, -1);
+                _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
             }
 
             AddAdditionalParams();
@@ -285,7 +285,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     // Polling never overlaps because the timer is re-armed only here, after a
                     // cycle's responses are handled, and only while the page is loaded.
-                    _cyclicReadTimer.Change(_timerTick, -1);
+                    _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
                 }
             }
         }

@@ -54,7 +54,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 _pageLoaded = true;
                 // Arms a single tick. The timer is re-armed only from CyclicReadMessageHandler
                 // after each response, so reads never overlap.
-                _cyclicReadTimer.Change(_timerTick, -1);
+                _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
             }
 
             AddAdditionalParams();
@@ -179,7 +179,7 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 // when the device answers slowly.
                 if (_pageLoaded)
                 {
-                    _cyclicReadTimer.Change(_timerTick, -1);
+                    _cyclicReadTimer.Change(_timerTick, Timeout.Infinite);
                 }
             }
         }
