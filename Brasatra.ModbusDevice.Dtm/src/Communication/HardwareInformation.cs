@@ -96,11 +96,11 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
         
         private FdtList<TransactionRequest> CreateHardwareScanRequests(Guid protocolId)
         {
-            // The basic request starts at object 0 and supplies vendor, product and model.
+            // The basic request starts at object 0 and supplies vendor, product code and revision.
             var basicHardwareInformationRequest = new ModbusReadDeviceIdentificationRequest(BasicDeviceIdentification, 0){Id = Guid.NewGuid().ToString()};
             // The second argument is the starting object id. The regular request starts at 3 so
-            // its answer covers product code, revision, company and serial number, the ids read
-            // back from it below.
+            // its answer covers vendor URL, product name, model name and user application name, the
+            // ids read back from it below.
             var regularHardwareInformationRequest = new ModbusReadDeviceIdentificationRequest(RegularDeviceIdentification, 3){Id = Guid.NewGuid().ToString()};
 
             var requests = new FdtList<TransactionRequest>();
@@ -179,12 +179,12 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             // Fields start as empty strings so that a missing response or object yields an empty
             // field rather than null in the scan info.
             string vendorName = string.Empty;
+            string productCode = string.Empty;
+            string revision = string.Empty;
+            string vendorUrl = string.Empty;
             string productName = string.Empty;
             string modelName = string.Empty;
-            string productCode = string.Empty;
-            string revisionName = string.Empty;
-            string companyName = string.Empty;
-            string serialNumber = string.Empty;
+            string userAppName = string.Empty;
      
             foreach (var response in responses)
             {
@@ -196,24 +196,24 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
                     if (modbusReadDeviceIdentificationResponse.ReadDeviceIdCode == BasicDeviceIdentification)
                     {
                         vendorName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 0);
-                        productName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 1);
-                        modelName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 2);
+                        productCode = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 1);
+                        revision = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 2);
                     }
                     else if (modbusReadDeviceIdentificationResponse.ReadDeviceIdCode == RegularDeviceIdentification)
                     {
                         // These ids are looked up only in the regular response; a device that
                         // returns them in the basic response leaves these fields empty.
-                        productCode = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 3);
-                        revisionName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 4);
-                        companyName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 5);
-                        serialNumber = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 6);
+                        vendorUrl = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 3);
+                        productName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 4);
+                        modelName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 5);
+                        userAppName = GetIdentificationObjectValue(modbusReadDeviceIdentificationResponse.ModbusIdentificationObjects, 6);
                     }
                 }
             }
 
             // The address comes from the stored network data for this protocol, not from the
             // device's reply.
-            var modbusDeviceScanInfo = new ModbusDeviceScanInfo(GetDeviceAddress(protocolId), vendorName, productName, modelName, productCode, revisionName, companyName, serialNumber) { BusProtocolId = protocolId };
+            var modbusDeviceScanInfo = new ModbusDeviceScanInfo(GetDeviceAddress(protocolId), vendorName, productCode, revision, vendorUrl, productName, modelName, userAppName) { BusProtocolId = protocolId };
             var deviceScanInfo = new DeviceScanInfo<ModbusDeviceScanInfo>(modbusDeviceScanInfo);
 
             return deviceScanInfo;
