@@ -3,7 +3,7 @@ using SydaRio.DtmManager.Gui.ViewModel;
 namespace Brasatra.HartDevice.Dtm.Gui.OnlineUi.Pages
 {
     /// <summary>
-    /// Analog output page of the Mpc electronics; no first-commit file implies its content, so it has its title only.
+    /// Analog output page of the Mpc electronics; it shows its title only.
     /// </summary>
     public class AnalogOutputViewModel : PageViewModel
     {

@@ -1,5 +1,5 @@
 // Stand-in for the FDT 2.0 HART communication types (namespace Fdt.Communication.Hart): the connect request and the command
-// request/response pair the HART DTM sends through the frame's channel. No first-commit file names them; their shape follows the
+// request/response pair the HART DTM sends through the frame's channel. No file of the product declares them; their shape follows the
 // HART protocol (command number and data bytes out; response code, device status and data bytes back).
 using System;
 using System.Runtime.Serialization;
