@@ -43,11 +43,11 @@ namespace Brasatra.MpcSpecific.Dtm.Commands
             return request.Skip(1).ToArray();
         }
 
-        private static byte[] BuildModbusReadFrame(byte deviceAddress, byte functionCode, ushort arg)
+        private static byte[] BuildModbusReadFrame(byte deviceAddress, byte functionCode, ushort address)
         {
             // Only the low byte of the ushort is sent. Addresses above 255 are truncated, so
             // 0x0104 is sent as 0x04.
-            var prefix = new byte[] { (byte)arg };
+            var prefix = new byte[] { (byte)address };
 
             byte[] request = Frame.Build(deviceAddress, functionCode, prefix).Buffer;
             return request.Skip(1).ToArray();

@@ -126,11 +126,11 @@ namespace Brasatra.MpcSpecific.Dtm.Mappings
 		/// Counterpart to CreateHoldingRegisterParameterMapping for the coefficient address space.
 		/// </summary>
 		private static CoefficientsParameterMapping<TValueType> CreateCoefficientsParameterMapping<TValueType>(string parameterId, 
-			ushort address, int bytePosition, int bitLength, 
+			ushort address, int bitPosition, int bitLength, 
 			ConvertToTargetType<TValueType> convertToTargetType, 
 			ConvertFromTargetType<TValueType> convertFromTargetType)
 		{
-			return new CoefficientsParameterMapping<TValueType>(parameterId, address, bytePosition, bitLength, convertToTargetType, convertFromTargetType);
+			return new CoefficientsParameterMapping<TValueType>(parameterId, address, bitPosition, bitLength, convertToTargetType, convertFromTargetType);
 		}
 
 		/// <summary>

@@ -42,9 +42,9 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionCreation
                 int dataPosition = (mapping.Address - actualStartAddress) * 16;
                 dataPosition += mapping.BitPosition; //in bits 
 
-                int byteshift = mapping.BitPosition;
+                int sourcePosition = mapping.BitPosition;
               
-                BitOperations.InsertByteData(DataTypeConverter.ConvertUshortArrayToByteArray(mappingValue), result, byteshift, dataPosition, mapping.BitLength);
+                BitOperations.InsertByteData(DataTypeConverter.ConvertUshortArrayToByteArray(mappingValue), result, sourcePosition, dataPosition, mapping.BitLength);
             }
 
             // Only the first 4 bytes, two registers, are returned, with the bytes swapped inside

@@ -73,9 +73,9 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.ExceptionResponseMapping
                     {
                         // The same message goes to every matched parameter and to their
                         // dependents.
-                        var errorSource = this.FormatErrorMessage(modbusExceptionResponse);
-                        parameterMapping.SetErrorInfo(errorSource, parameterAccess);
-                        this._busMappingJobStateAccessor.SetDependentParametersToInsecureState(parameterMapping.ParameterId, errorSource);
+                        var errorMessage = this.FormatErrorMessage(modbusExceptionResponse);
+                        parameterMapping.SetErrorInfo(errorMessage, parameterAccess);
+                        this._busMappingJobStateAccessor.SetDependentParametersToInsecureState(parameterMapping.ParameterId, errorMessage);
                     }
                 }
             }

@@ -30,25 +30,25 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.ReadResponseMapping
 
         protected override ModbusReadResponseData<ushort[]> GetResponseData(TransactionResponse response)
         {
-            var modbusReadHoldingRegistersResponse = response as ModbusPrivateResponse;
-            if (modbusReadHoldingRegistersResponse == null)
+            var modbusPrivateResponse = response as ModbusPrivateResponse;
+            if (modbusPrivateResponse == null)
             {
                 throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Invalid response type, the response type should be ModbusPrivateResponse."), "response");
             }
 
-            var responseId = modbusReadHoldingRegistersResponse.Id;
+            var responseId = modbusPrivateResponse.Id;
             // Bytes 2 to 5 of the private reply carry the value; byte 0 is the marker checked by
             // the base class.
-            var responseData1 = modbusReadHoldingRegistersResponse.PrivateResponse;
+            var privateResponse = modbusPrivateResponse.PrivateResponse;
             // Each byte pair is swapped before conversion, e.g. reply bytes [.., .., 0x12, 0x34,
             // 0x56, 0x78] become the input {0x34, 0x12, 0x78, 0x56}, which gives two registers.
             var responseData = DataTypeConverter.ConvertByteArrayToUshortArray(
                 new byte[]
                     {
-                        responseData1[3],
-                        responseData1[2],
-                        responseData1[5],
-                        responseData1[4]
+                        privateResponse[3],
+                        privateResponse[2],
+                        privateResponse[5],
+                        privateResponse[4]
                     });
 
             return new ModbusReadResponseData<ushort[]>(responseId, responseData);

@@ -19,15 +19,15 @@ namespace Brasatra.MpcSpecific.Dtm.TransactionMapping.WriteResponseMapping
 
         protected override ModbusAddressRange GetAddressRange(TransactionRequest request)
         {
-            var mpcModbusWriteSingleCoilRequest = request as MpcModbusWriteCoefficientRequest;
+            var mpcModbusWriteCoefficientRequest = request as MpcModbusWriteCoefficientRequest;
 
-            if (mpcModbusWriteSingleCoilRequest == null)
+            if (mpcModbusWriteCoefficientRequest == null)
             {
                 throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "Invalid request type, the request type should be ModbusReadCoilRequest."), "request");
             }
 
-            ushort firstAddress = mpcModbusWriteSingleCoilRequest.Address;
-            int lastAddress = mpcModbusWriteSingleCoilRequest.Quantity * 16 - 1;
+            ushort firstAddress = mpcModbusWriteCoefficientRequest.Address;
+            int lastAddress = mpcModbusWriteCoefficientRequest.Quantity * 16 - 1;
 
             return new ModbusAddressRange(firstAddress, (ushort)lastAddress);
         }
