@@ -74,8 +74,7 @@ namespace Brasatra.PemSpecific.Dtm
             var rawBytes = DataTypeConverter.ConvertUshortArrayToByteArray(rawData);
 
             // extract parameter number of bytes
-            var bytes = BitOperations.ExtractByteData(rawBytes, bitPosition, bitLength);
-            return bytes;
+            return BitOperations.ExtractByteData(rawBytes, bitPosition, bitLength);
         }
 
         /// <summary>
