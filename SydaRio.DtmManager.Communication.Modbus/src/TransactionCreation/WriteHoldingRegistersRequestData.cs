@@ -130,10 +130,10 @@ internal sealed class WriteHoldingRegistersRequestData : RegisterRequestData
 
             ushort[] registerValues = holdingregisterMapping.GetValue(parameterAccess);
 
-            int byteOffset = modbusMapping.Address - startAddress; 
+            int registerOffset = modbusMapping.Address - startAddress; 
             // Each register spans 16 bits, so a mapping at start+2 with BitPosition 3 lands at bit
             // 35 of the buffer.
-            int bitPosition = byteOffset * 16;
+            int bitPosition = registerOffset * 16;
             bitPosition += modbusMapping.BitPosition;
             // The source value is read from its own BitPosition, so the mapping's bits keep the
             // same position inside the register.
@@ -157,10 +157,10 @@ internal sealed class WriteHoldingRegistersRequestData : RegisterRequestData
     /// <returns>The And Mask data.</returns>
     public ushort GetAndMaskData()
     {
-        var maskRequest = GetRequestType();
+        var requestType = GetRequestType();
         // The AND mask only has meaning for a mask request; calling it for any other request type
         // throws.
-        if (maskRequest != RequestType.MaskWriteRegisterRequest)
+        if (requestType != RequestType.MaskWriteRegisterRequest)
         {
             throw new ArgumentException(
                 string.Format(

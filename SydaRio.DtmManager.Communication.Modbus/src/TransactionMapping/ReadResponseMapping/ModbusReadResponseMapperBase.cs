@@ -237,11 +237,11 @@ internal abstract class ModbusReadResponseMapperBase<TResponseDataType, TRespons
         IEnumerable<TransactionRequest> requests)
     {
         // The first request with a matching Id is used; later duplicates are ignored.
-        foreach (TransactionRequest context in requests)
+        foreach (TransactionRequest request in requests)
         {
-            if (context.Id == transactionId)
+            if (request.Id == transactionId)
             {
-                return context;
+                return request;
             }
         }
 

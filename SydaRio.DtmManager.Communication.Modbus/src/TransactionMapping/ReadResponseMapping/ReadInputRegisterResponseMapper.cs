@@ -36,16 +36,16 @@ namespace SydaRio.DtmManager.Communication.Modbus.TransactionMapping.ReadRespons
 
         protected override ModbusAddressRange GetAddressRange(TransactionRequest request)
         {
-            var modbusHoldingRegisterRequest = request as ModbusReadInputRegistersRequest;
-            if (modbusHoldingRegisterRequest == null)
+            var modbusInputRegisterRequest = request as ModbusReadInputRegistersRequest;
+            if (modbusInputRegisterRequest == null)
             {
                 throw new ArgumentException(String.Format(CultureInfo.InvariantCulture, "Invalid request type, the request type should be ModbusReadInputRegistersRequest."), "request");
             }
 
-            ushort startAddress = modbusHoldingRegisterRequest.StartAddress;
+            ushort startAddress = modbusInputRegisterRequest.StartAddress;
             // The end address is inclusive, e.g. start 0 with quantity 125 gives 124; it is
             // computed as int and then narrowed to ushort.
-            int endAddress = startAddress + modbusHoldingRegisterRequest.Quantity - 1;
+            int endAddress = startAddress + modbusInputRegisterRequest.Quantity - 1;
             return new ModbusAddressRange(startAddress, (ushort)endAddress);
         }
 
