@@ -11,10 +11,10 @@ namespace SydaRio.DtmManager.Communication.Modbus {
         /// Defaults are the upper bounds the constructor accepts: 2000 coils/inputs read, 125
         /// registers read, 1968 coils written, 123 registers written, mask write on.
         /// </summary>
-        public ModbusBusMappingConfiguration() : this(false, 2000, 125, 1968, 123) {}
+        public ModbusBusMappingConfiguration() : this(false, ModbusMappingConstants.ReadIOsMaximumQuantity, ModbusMappingConstants.ReadRegistersMaximumQuantity, ModbusMappingConstants.WriteIOsMaximumQuantity, ModbusMappingConstants.WriteRegistersMaximumQuantity) {}
         
         public ModbusBusMappingConfiguration(bool maskWriteNotSupport) : 
-            this(maskWriteNotSupport, 2000, 125, 1968, 123) {}
+            this(maskWriteNotSupport, ModbusMappingConstants.ReadIOsMaximumQuantity, ModbusMappingConstants.ReadRegistersMaximumQuantity, ModbusMappingConstants.WriteIOsMaximumQuantity, ModbusMappingConstants.WriteRegistersMaximumQuantity) {}
 
         /// <summary>
         /// Each limit must be between 1 and its cap or ArgumentException is thrown before any
@@ -25,25 +25,25 @@ namespace SydaRio.DtmManager.Communication.Modbus {
             
             // Caps: 2000 for IO reads, 125 for register reads, 1968 for IO writes, 123 for
             // register writes.
-            if (readIOsMaximumQuantity <= 0 || readIOsMaximumQuantity > 2000) {
+            if (readIOsMaximumQuantity <= 0 || readIOsMaximumQuantity > ModbusMappingConstants.ReadIOsMaximumQuantity) {
                 throw new ArgumentException(
                 "The maximumQuantity should be within 1 ~ " +
-                2000.ToString(CultureInfo.InvariantCulture) + ".", "readIOsMaximumQuantity");
+                ModbusMappingConstants.ReadIOsMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "readIOsMaximumQuantity");
             }
-            if (readRegistersMaximumQuantity <= 0 || readRegistersMaximumQuantity > 125) {
+            if (readRegistersMaximumQuantity <= 0 || readRegistersMaximumQuantity > ModbusMappingConstants.ReadRegistersMaximumQuantity) {
                 throw new ArgumentException(
                 "The maximumQuantity should be within 1 ~ " +
-                125.ToString(CultureInfo.InvariantCulture) + ".", "readRegistersMaximumQuantity");
+                ModbusMappingConstants.ReadRegistersMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "readRegistersMaximumQuantity");
             }
-            if (writeIOsMaximumQuantity <= 0 || writeIOsMaximumQuantity > 1968) {
+            if (writeIOsMaximumQuantity <= 0 || writeIOsMaximumQuantity > ModbusMappingConstants.WriteIOsMaximumQuantity) {
                 throw new ArgumentException(
                 "The maximumQuantity should be within 1 ~ " +
-                1968.ToString(CultureInfo.InvariantCulture) + ".", "writeIOsMaximumQuantity");
+                ModbusMappingConstants.WriteIOsMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "writeIOsMaximumQuantity");
             }
-            if (writeRegistersMaximumQuantity <= 0 || writeRegistersMaximumQuantity > 123) {
+            if (writeRegistersMaximumQuantity <= 0 || writeRegistersMaximumQuantity > ModbusMappingConstants.WriteRegistersMaximumQuantity) {
                 throw new ArgumentException(
                 "The maximumQuantity should be within 1 ~ " +
-                123.ToString(CultureInfo.InvariantCulture) + ".", "writeRegistersMaximumQuantity");
+                ModbusMappingConstants.WriteRegistersMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "writeRegistersMaximumQuantity");
             }
 
             this.MaskWriteNotSupport = maskWriteNotSupport;
@@ -128,10 +128,10 @@ namespace SydaRio.DtmManager.Communication.Modbus {
         /// limit unchanged.
         /// </summary>
         public void SetReadIOsMaximumQuantity(int maximumQuantity) {
-            if (maximumQuantity <= 0 || maximumQuantity > 2000) {
+            if (maximumQuantity <= 0 || maximumQuantity > ModbusMappingConstants.ReadIOsMaximumQuantity) {
                 throw new ArgumentException(
                     "The maximumQuantity should be within 1 ~ " +
-                    2000.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
+                    ModbusMappingConstants.ReadIOsMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
             }
             this.ReadIOsMaximumQuantity = maximumQuantity;
         }
@@ -139,10 +139,10 @@ namespace SydaRio.DtmManager.Communication.Modbus {
         /// Accepts 1 to 125; anything else throws and keeps the old value.
         /// </summary>
         public void SetReadRegistersMaximumQuantity(int maximumQuantity) {
-            if (maximumQuantity <= 0 || maximumQuantity > 125) {
+            if (maximumQuantity <= 0 || maximumQuantity > ModbusMappingConstants.ReadRegistersMaximumQuantity) {
                 throw new ArgumentException(
                     "The maximumQuantity should be within 1 ~ " +
-                    125.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
+                    ModbusMappingConstants.ReadRegistersMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
             }
             this.ReadRegistersMaximumQuantity = maximumQuantity;
         }
@@ -150,10 +150,10 @@ namespace SydaRio.DtmManager.Communication.Modbus {
         /// Accepts 1 to 1968; anything else throws and keeps the old value.
         /// </summary>
         public void SetWriteIOsMaximumQuantity(int maximumQuantity) {
-            if (maximumQuantity <= 0 || maximumQuantity > 1968) {
+            if (maximumQuantity <= 0 || maximumQuantity > ModbusMappingConstants.WriteIOsMaximumQuantity) {
                 throw new ArgumentException(
                     "The maximumQuantity should be within 1 ~ " +
-                    1968.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
+                    ModbusMappingConstants.WriteIOsMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
             }
             this.WriteIOsMaximumQuantity = maximumQuantity;
         }
@@ -161,10 +161,10 @@ namespace SydaRio.DtmManager.Communication.Modbus {
         /// Accepts 1 to 123; anything else throws and keeps the old value.
         /// </summary>
         public void SetWriteRegistersMaximumQuantity(int maximumQuantity) {
-            if (maximumQuantity <= 0 || maximumQuantity > 123) {
+            if (maximumQuantity <= 0 || maximumQuantity > ModbusMappingConstants.WriteRegistersMaximumQuantity) {
                 throw new ArgumentException(
                     "The maximumQuantity should be within 1 ~ " +
-                    123.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
+                    ModbusMappingConstants.WriteRegistersMaximumQuantity.ToString(CultureInfo.InvariantCulture) + ".", "maximumQuantity");
             }
             this.WriteRegistersMaximumQuantity = maximumQuantity;
         }

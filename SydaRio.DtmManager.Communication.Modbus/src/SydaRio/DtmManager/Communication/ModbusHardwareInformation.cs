@@ -311,13 +311,13 @@ namespace SydaRio.DtmManager.Communication
                 var deviceResponse = response as ModbusReadDeviceIdentificationResponse;
                 if (deviceResponse != null)
                 {
-                    if (0x01 == deviceResponse.ReadDeviceIdCode)
+                    if (BasicDeviceIdentification == deviceResponse.ReadDeviceIdCode)
                     {
                         vendorName = this.GetIdentificationObjectValue(deviceResponse.ModbusIdentificationObjects, 0);
                         productCode = this.GetIdentificationObjectValue(deviceResponse.ModbusIdentificationObjects, 1);
                         revision = this.GetIdentificationObjectValue(deviceResponse.ModbusIdentificationObjects, 2);
                     }
-                    else if (0x02 == deviceResponse.ReadDeviceIdCode)
+                    else if (RegularDeviceIdentification == deviceResponse.ReadDeviceIdCode)
                     {
                         vendorUrl = this.GetIdentificationObjectValue(deviceResponse.ModbusIdentificationObjects, 3);
                         productName = this.GetIdentificationObjectValue(deviceResponse.ModbusIdentificationObjects, 4);
