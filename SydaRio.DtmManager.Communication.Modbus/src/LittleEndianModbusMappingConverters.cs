@@ -132,9 +132,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
             ValidatesArguments(rawData, bitPosition, bitLength, 16);
 
             byte[] bufferOfElement = ExtractParameterData(rawData, bitPosition, bitLength);
-            ushort result = BitConverter.ToUInt16(bufferOfElement, 0);
-
-            return result;
+            return BitConverter.ToUInt16(bufferOfElement, 0);
         }
 
         /// <summary>Converts the value to raw data format.</summary>
@@ -266,8 +264,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
         {
             ValidatesArguments(rawData, bitPosition, bitLength, 32);            
             byte[] bufferOfElement = ExtractParameterData(rawData, bitPosition, bitLength);
-            float result = BitConverter.ToSingle(bufferOfElement, 0);
-            return result;
+            return BitConverter.ToSingle(bufferOfElement, 0);
         }
 
         /// <summary>Converts the value to raw data format.(32-bit floating point)</summary>
@@ -432,8 +429,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
         private static byte[] ExtractParameterData(ushort[] rawData, int bitPosition, int bitLength)
         {            
             byte[] rawDataInByteFormat = DataTypeConverter.ConvertUshortArrayToByteArray(rawData);            
-            byte[] bufferOfElement = BitOperations.ExtractByteData(rawDataInByteFormat, bitPosition, bitLength);
-            return bufferOfElement;
+            return BitOperations.ExtractByteData(rawDataInByteFormat, bitPosition, bitLength);
         }
 
         private static ushort[] ConvertFromValue(byte[] valueInByteFormat, int bitPosition, int valueLength)

@@ -285,9 +285,8 @@ namespace SydaRio.DtmManager.Communication.Modbus
             parameterId, ushort address)
         {
             // A coil is one bit at bit position 0, with length 1.
-            CoilParameterMapping mapping = new CoilParameterMapping(
+            return new CoilParameterMapping(
                 parameterId, address, 0, 1);
-            return mapping;
         }
 
         /// <summary>
@@ -302,10 +301,8 @@ namespace SydaRio.DtmManager.Communication.Modbus
                                                             ushort address)
         {
             // A discrete input is one bit at bit position 0, with length 1; it can only be read.
-            DiscreteInputParameterMapping mapping =
-                new DiscreteInputParameterMapping(
-                    parameterId, address, 0, 1);
-            return mapping;
+            return new DiscreteInputParameterMapping(
+                parameterId, address, 0, 1);
         }
 
         /// <summary>
@@ -332,11 +329,9 @@ namespace SydaRio.DtmManager.Communication.Modbus
         {
             // A bitLength under 16 means the device must combine this value with the other bits of
             // the register, and where mask write is not supported this leads to a preread.
-            HoldingRegisterParameterMapping<TValueType> mapping =
-                new HoldingRegisterParameterMapping<TValueType>(
-                    parameterId, address, bitPosition, bitLength,
-                    convertToTargetType, convertFromTargetType);
-            return mapping;
+            return new HoldingRegisterParameterMapping<TValueType>(
+                parameterId, address, bitPosition, bitLength,
+                convertToTargetType, convertFromTargetType);
         }
 
         /// <summary>
@@ -361,11 +356,9 @@ namespace SydaRio.DtmManager.Communication.Modbus
                                                         convertToTargetType)
         {
             // No conversion back is given, since input registers are read only.
-            InputRegisterParameterMapping<TValueType> mapping =
-                new InputRegisterParameterMapping<TValueType>(
-                    parameterId, address, bitPosition, bitLength,
-                    convertToTargetType);
-            return mapping;
+            return new InputRegisterParameterMapping<TValueType>(
+                parameterId, address, bitPosition, bitLength,
+                convertToTargetType);
         }
 
         #endregion Parameter Mapping

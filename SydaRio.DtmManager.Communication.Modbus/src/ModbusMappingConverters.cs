@@ -138,9 +138,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
 
             var parameterValue = ExtractParameterData(rawData, bitPosition, bitLength);
 
-            var retVal = BitConverter.ToUInt16(parameterValue, 0);
-
-            return retVal;
+            return BitConverter.ToUInt16(parameterValue, 0);
         }
 
         /// <summary>Function to convert UInt16 data.</summary>
@@ -298,9 +296,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
 
             // Uses the same word swap as the 32-bit integers, because the float's bit pattern is
             // carried across two registers.
-            var retVal = BitConverter.ToSingle(new[] { parameterValue[2], parameterValue[3], parameterValue[0], parameterValue[1] }, 0);
-            
-            return retVal;
+            return BitConverter.ToSingle(new[] { parameterValue[2], parameterValue[3], parameterValue[0], parameterValue[1] }, 0);
         }
 
         /// <summary>Function to convert Single data.</summary>
@@ -484,9 +480,7 @@ namespace SydaRio.DtmManager.Communication.Modbus
         private static byte[] ExtractParameterData(UInt16[] rawData, int bitPosition, int bitLength)
         {
             byte[] rawDataInBytes = DataTypeConverter.ConvertUshortArrayToByteArray(rawData);
-            byte[] parameterValue = BitOperations.ExtractByteData(rawDataInBytes, bitPosition, bitLength);
-
-            return parameterValue;
+            return BitOperations.ExtractByteData(rawDataInBytes, bitPosition, bitLength);
         }
 
         private static UInt16[] ConvertFromValue(byte[] valueInByteFormat, int bitPosition, int valueLength)

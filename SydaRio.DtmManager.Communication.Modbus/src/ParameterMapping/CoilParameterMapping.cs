@@ -57,8 +57,7 @@ namespace SydaRio.DtmManager.Communication.Modbus.ParameterMapping
             {
                 // Reads the raw property directly; a parameter without that property is left to
                 // GetProperty to handle.
-                var result = lpParameter.GetProperty<bool>(RawValuePropertyId);
-                return result;
+                return lpParameter.GetProperty<bool>(RawValuePropertyId);
             }
 
             // A missing parameter is an error when reading, whereas SetValue silently does nothing

@@ -78,8 +78,7 @@ namespace SydaRio.DtmManager.Communication.Modbus.ParameterMapping
 
                 // The configured bitLength is passed on, but some converters ignore it and use the
                 // full width of their type.
-                var valueInByte = _convertFromTargetType.Invoke(convertedValue, BitPosition, BitLength);
-                return valueInByte;
+                return _convertFromTargetType.Invoke(convertedValue, BitPosition, BitLength);
             }
 
             throw new BusMappingException(

@@ -53,9 +53,7 @@ namespace SydaRio.DtmManager.Communication.Modbus.TransactionMapping.ReadRespons
             }
             string transactionId = modbusReadCoilResponse.Id;
             BitArray multiCoilValues = modbusReadCoilResponse.MultipleCoilValues;
-            ModbusReadResponseData<BitArray> responseData =
-                new ModbusReadResponseData<BitArray>(transactionId, multiCoilValues);
-            return responseData;
+            return new ModbusReadResponseData<BitArray>(transactionId, multiCoilValues);
         }
 
         /// <summary>
@@ -87,9 +85,7 @@ namespace SydaRio.DtmManager.Communication.Modbus.TransactionMapping.ReadRespons
             // The cast wraps when start plus quantity goes past 65536, and a wrapped end below the
             // start throws in ModbusAddressRange.
             ushort endAddress = (ushort)intEndAddress;
-            ModbusAddressRange returnValue =
-                new ModbusAddressRange(startAddress, endAddress);
-            return returnValue;
+            return new ModbusAddressRange(startAddress, endAddress);
         }
 
         /// <summary>

@@ -53,10 +53,7 @@ internal sealed class ReadDiscreteInputsResponseMapper : ReadIoResponseMapper<fd
 
         string transactionId = modbusReadDiscreteInputResponse.Id;
         BitArray discreteInputsStatus = modbusReadDiscreteInputResponse.DiscreteInputsStatus;
-        ModbusReadResponseData<BitArray> responseData =
-            new ModbusReadResponseData<BitArray>(transactionId, discreteInputsStatus);
-
-        return responseData;
+        return new ModbusReadResponseData<BitArray>(transactionId, discreteInputsStatus);
     }
 
     /// <summary>
@@ -90,9 +87,7 @@ internal sealed class ReadDiscreteInputsResponseMapper : ReadIoResponseMapper<fd
         // ModbusAddressRange.
         ushort endAddress = (ushort)intEndAddress;
 
-        ModbusAddressRange returnValue = new ModbusAddressRange(startAddress, endAddress);
-
-        return returnValue;
+        return new ModbusAddressRange(startAddress, endAddress);
     }
 
     /// <summary>

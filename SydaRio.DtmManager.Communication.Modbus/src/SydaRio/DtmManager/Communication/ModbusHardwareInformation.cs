@@ -334,9 +334,7 @@ namespace SydaRio.DtmManager.Communication
                 { 
                     BusProtocolId = protocolId                    
                 };
-            DeviceScanInfo<ModbusDeviceScanInfo> deviceScanInfo = new DeviceScanInfo<ModbusDeviceScanInfo>(scanInfo);
-
-            return deviceScanInfo;
+            return new DeviceScanInfo<ModbusDeviceScanInfo>(scanInfo);
         }        
 
         /// <summary>Retrieves a string value corresponding to the object id.</summary>
@@ -387,9 +385,7 @@ namespace SydaRio.DtmManager.Communication
             DeviceAddress deviceAddress =
                 this.DeviceModel.NetworkData.GetAddressInfo(protocolId).DeviceAddresses[0];
 
-            ModbusDeviceAddress modbusDeviceAddress = GetProtocolDeviceAddress(deviceAddress);
-
-            return modbusDeviceAddress;
+            return GetProtocolDeviceAddress(deviceAddress);
         }
 
         /// <summary>
