@@ -127,8 +127,6 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
                     // forward without a fresh reading.
                     slideRead1Value.SetBtn.IsEnabled = false;
                     ParamValue = "";
-                    _canGoNext = false;
-                    _setCurrentDone.RaiseCanExecuteChanged();
                     // Step order on this slide: the backup is prepared, then its ready callback
                     // fixes the current with command 40, then the command 40 response unlocks the
                     // input. Only after that can the user send command 3.

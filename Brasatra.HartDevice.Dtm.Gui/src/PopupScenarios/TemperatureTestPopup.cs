@@ -103,8 +103,6 @@ namespace Brasatra.HartDevice.Dtm.Gui.PopupScenarios
             {
                 slideRead1Value.SetBtn.IsEnabled = false;
                 ParamValue = "";
-                _canGoNext = false;
-                _setCurrentDone.RaiseCanExecuteChanged();
                 SetCurrentLoop(null);
             };
 
