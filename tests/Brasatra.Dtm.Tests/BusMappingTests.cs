@@ -14,6 +14,7 @@ using Fdt.Dtm.Network.Modbus;
 using FdtFrame.Devices;
 using SydaRio.DtmManager.Communication;
 using SydaRio.DtmManager.Communication.BusMapping;
+using SydaRio.DtmManager.Communication.BusMapping.Logging;
 using SydaRio.DtmManager.Communication.Modbus;
 using SydaRio.DtmManager.Globalization;
 using SydaRio.DtmManager.Parameter;
@@ -260,6 +261,18 @@ namespace Brasatra.Dtm.Tests
             });
             Assert.Null(setup[untouched].GetProperty<string>(ParameterBase.ErrorInfoPropertyId));
             Assert.False(setup[untouched].GetProperty<bool>(ParameterBase.InsecurePropertyId));
+        }
+
+        [Fact]
+        public void DebugLogWritesEachRegisterWithFourHexDigits()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            var logger = (BusMappingLogger)new BlockMapping().CreateBusMappingLogger(folder, Guid.NewGuid());
+            logger.LogConfiguration.LoggingLevel = LogLevel.Debug;
+
+            logger.LogTransactionRequests(new List<TransactionRequest> { new ModbusWriteMultipleRegistersRequest(100, new ushort[] { 0x1, 0x1234 }) }.AsReadOnly());
+
+            Assert.Contains(">0x00011234<", File.ReadAllText(Directory.GetFiles(folder).Single()));
         }
     }
 }

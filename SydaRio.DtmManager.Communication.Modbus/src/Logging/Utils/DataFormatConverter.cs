@@ -30,14 +30,13 @@ namespace SydaRio.DtmManager.Communication.Modbus.Logging.Utils
             StringBuilder hexString;
             if (property is ushort[])
             {
-                // Each word is written with at least two hex digits and no separator, so for
-                // example {0x1, 0x1234} becomes "0x011234". Mixed widths cannot be split apart
-                // again.
+                // Each word is written with four hex digits and no separator, so for example
+                // {0x1, 0x1234} becomes "0x00011234" and splits back into its words.
                 hexString = new StringBuilder(((ushort[])property).Length * 4);
                 hexString.Insert(0, "0x");
                 foreach (ushort p in property as ushort[])
                 {
-                    hexString.AppendFormat("{0:x2}", p);
+                    hexString.AppendFormat("{0:x4}", p);
                 }
 
                 result = hexString.ToString();                
