@@ -95,8 +95,8 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
 
         private void AddAdditionalParams()
         {
-            // Runs on each load until a revision other than null or "v0.0" is seen, and keeps both
-            // groups collapsed.
+            // Runs on each load until a revision other than null or "v0.0" is seen; both groups
+            // stay collapsed until then.
             if (!isParamVersionDone)
             {
                 VisibilityParamsG1 = Visibility.Collapsed;
@@ -106,7 +106,9 @@ namespace Brasatra.ModbusDevice.Dtm.Gui.OnlineParameterUi.PemPages
                 {
                     if (deviceRevision.Revision != "v0.0")
                     {
-                        DeviceRevisionExtension.IsLowerThan(deviceRevision.Revision, "v2.8.825");
+                        bool paramsNotAvailable = DeviceRevisionExtension.IsLowerThan(deviceRevision.Revision, "v2.8.825");
+                        VisibilityParamsG1 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
+                        VisibilityParamsG2 = paramsNotAvailable ? Visibility.Collapsed : Visibility.Visible;
                         isParamVersionDone = true;
                         RefreshControlData(DataSource.Cache);
                     }
