@@ -10,6 +10,7 @@ using Fdt.Dtm.CommonComponent.Contract.DtmOperations;
 using Fdt.Dtm.DataAccess;
 using Fdt.Dtm.Functions;
 using Fdt.Dtm.Network;
+using Fdt.Communication.Modbus;
 using Fdt.Dtm.Network.Modbus;
 using Fdt.Modbus;
 using FdtFrame;
@@ -137,6 +138,19 @@ namespace Brasatra.Dtm.Tests
 
             Assert.False(provider.IsDtmOnline());
             Assert.Equal(0, host.Channel.OpenConnections);
+        }
+
+        [Fact]
+        public void DeviceTypeCheckThatLosesTheDeviceFails()
+        {
+            FrameHost host = Host();
+            var provider = host.DeviceModel.CommunicationProvider;
+            host.Channel.Disconnect(new ModbusDisconnectRequest(provider.EndConnect(provider.BeginConnect(null, null))));
+
+            IAsyncResult check = provider.BeginCheckDeviceType(null, null);
+
+            Assert.True(FrameHost.Wait(check, TimeSpan.FromSeconds(5)), "the check gave no result");
+            Assert.Throws<FdtOperationFailedException>(() => provider.EndCheckDeviceType(check));
         }
 
         [Theory]

@@ -154,6 +154,7 @@ namespace Brasatra.ModbusDevice.Dtm.Communication
             catch (Exception ex)
             {
                 DeviceModel.DtmComponent.Logger.LogError(this, ex, "Failed to communicate with device.");
+                operation.SetException(ex);
             }
         }
 
