@@ -201,6 +201,18 @@ namespace Brasatra.Dtm.Tests
         }
 
         [Fact]
+        public void FunctionsThatCannotReachTheDeviceAnswerWithAnErrorAndLogIt()
+        {
+            FrameHost host = FrameJobTests.Host("APC-2000ALM", "5");
+
+            Send<ErrorResponse>(host, new ExecuteFunctionRequest(InvokeId, "ChangeDeviceAddress") { ModbusTransactionRequest = Create.BuildModbusSetAddressRequest(5, 7), DisplayLog = true });
+            Send<ErrorResponse>(host, new ModbusFunctionRequest(InvokeId, ModbusActions.SetWP) { DisplayLog = true });
+
+            Assert.Equal(2, host.Logger.Entries.Count(entry => entry.StartsWith("error") && entry.EndsWith("No device answers at serial address 5.")));
+            Assert.Empty(UserLog(host));
+        }
+
+        [Fact]
         public void EventArchiveIsReadPageByPage()
         {
             FrameHost host = Connected();

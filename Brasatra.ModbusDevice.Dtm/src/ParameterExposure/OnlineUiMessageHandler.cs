@@ -367,14 +367,15 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             var ar = job.BeginExecute(requests, ar2 => {}, (progressInfo, asyncState) => {}, null);
 
             FdtList<TransactionResponse> responses = new FdtList<TransactionResponse>();
-            // Transaction errors are swallowed; with no responses nothing is logged and an empty
-            // response is still returned.
+            // A failed transaction is logged and answered with an error response.
             try
             {
                  responses = job.EndExecute(ar);
             }
             catch (Exception ex2)
             {
+                base.DeviceModel.DtmComponent.Logger.LogError(this, ex2, "Failed to execute function.");
+                return new ErrorResponse(ex2.Message);
             }
             if (req.DisplayLog)
             {
@@ -416,6 +417,8 @@ namespace Brasatra.ModbusDevice.Dtm.ParameterExposure
             }
             catch (Exception ex2)
             {
+                base.DeviceModel.DtmComponent.Logger.LogError(this, ex2, "Failed to execute Modbus action.");
+                return new ErrorResponse(ex2.Message);
             }
             if (req.DisplayLog)
             {
